@@ -57,19 +57,19 @@ namespace sldtoolboxdata
                         {
                             // Get our column values
                             long permission = record.GetFieldValueLong("operations");
-                            if ((permission & (long)tbPermissionConsts.tbPermEditContent) != (long)tbPermissionConsts.tbPermEditContent)
+                            if ((permission & (long)AccessType.eAllowEditContent) != (long)AccessType.eAllowEditContent)
                                 _allow_edit_content = false;
-                            if ((permission & (long)tbPermissionConsts.tbPermAddParts) != (long)tbPermissionConsts.tbPermAddParts)
+                            if ((permission & (long)AccessType.eAllowAddParts) != (long)AccessType.eAllowAddParts)
                                 _allow_add_parts = false;
-                            if ((permission & (long)tbPermissionConsts.tbPermConfigureSmartFasteners) != (long)tbPermissionConsts.tbPermConfigureSmartFasteners)
+                            if ((permission & (long)AccessType.eAllowConfigureSmartFasteners) != (long)AccessType.eAllowConfigureSmartFasteners)
                                 _allow_configure_smartfasteners = false;
-                            if ((permission & (long)tbPermissionConsts.tbPermConfigureSettings) != (long)tbPermissionConsts.tbPermConfigureSettings)
+                            if ((permission & (long)AccessType.eAllowConfigureSettings) != (long)AccessType.eAllowConfigureSettings)
                                 _allow_configure_settings = false;
-                            if ((permission & (long)tbPermissionConsts.tbPermConfigureProperties) != (long)tbPermissionConsts.tbPermConfigureProperties)
+                            if ((permission & (long)AccessType.eAllowConfigureProperties) != (long)AccessType.eAllowConfigureProperties)
                                 _allow_configure_properties = false;
-                            if ((permission & (long)tbPermissionConsts.tbPermEditFavorites) != (long)tbPermissionConsts.tbPermEditFavorites)
+                            if ((permission & (long)AccessType.eAllowEditFavorites) != (long)AccessType.eAllowEditFavorites)
                                 _allow_edit_favorites = false;
-                            if ((permission & (long)tbPermissionConsts.tbPermConfigNameEdit) != (long)tbPermissionConsts.tbPermConfigNameEdit)
+                            if ((permission & (long)AccessType.eAllowConfigNameEdit) != (long)AccessType.eAllowConfigNameEdit)
                                 _allow_config_name_edit = false;
 
                             _password = CPWEncrypt.DecryptString(record.GetFieldValue("field1"));
@@ -190,19 +190,19 @@ namespace sldtoolboxdata
             long permission = 0;
 
             if (true == _allow_edit_content)
-                permission |= (long)tbPermissionConsts.tbPermEditContent;
+                permission |= (long)AccessType.eAllowEditContent;
             if (true == _allow_add_parts)
-                permission |= (long)tbPermissionConsts.tbPermAddParts;
+                permission |= (long)AccessType.eAllowAddParts;
             if (true == _allow_configure_smartfasteners)
-                permission |= (long)tbPermissionConsts.tbPermConfigureSmartFasteners;
+                permission |= (long)AccessType.eAllowConfigureSmartFasteners;
             if (true == _allow_configure_settings)
-                permission |= (long)tbPermissionConsts.tbPermConfigureSettings;
+                permission |= (long)AccessType.eAllowConfigureSettings;
             if (true == _allow_configure_properties)
-                permission |= (long)tbPermissionConsts.tbPermConfigureProperties;
+                permission |= (long)AccessType.eAllowConfigureProperties;
             if (true == _allow_edit_favorites)
-                permission |= (long)tbPermissionConsts.tbPermEditFavorites;
+                permission |= (long)AccessType.eAllowEditFavorites;
             if (true == _allow_config_name_edit) //allow user to edit wheel part's config name in ToolboxAdmin + COMConfigure
-                permission |= (long)tbPermissionConsts.tbPermConfigNameEdit;
+                permission |= (long)AccessType.eAllowConfigNameEdit;
 
             _db.IsOnSave = true;
             if (false == _db.TableExists("sw_access"))

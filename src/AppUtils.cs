@@ -177,7 +177,7 @@ namespace sldtoolboxdata
                     _toolbox_library = new ToolboxLibrary();
                     // Must be set before Initialize.
                     _toolbox_library.EpdmGetLatestOnInitialize = true;
-                    if (_toolbox_library.Initialize(GetToolboxFolder()) != ToolReturnCode.Success) 
+                    if (_toolbox_library.Initialize(GetToolboxFolder()) != ErrorEnums.eOk) 
                     {
                         // A failed initialize leaves the cache empty, so the next get retries.
                         _toolbox_library = null;

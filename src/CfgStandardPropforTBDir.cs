@@ -92,7 +92,7 @@ namespace sldtoolboxdata
             {
                 m_CfgUserExpression = value;
                 // Only the folder is flagged dirty; the value is not pushed to the children here.
-                if (_StdPropType == StandardPropertyType.DESCRIPTION)
+                if (_StdPropType == StandardPropertyType.DESC)
                 { _Dir.Dirty = ToolboxDirtyFlags.DescExpression; }
                 else if (_StdPropType == StandardPropertyType.PARTNUM)
                 { _Dir.Dirty = ToolboxDirtyFlags.PartNumExpression; }
@@ -140,7 +140,7 @@ namespace sldtoolboxdata
             set
             {
                 m_DescriptionExpressionValue = value;
-                if (_StdPropType == StandardPropertyType.DESCRIPTION)
+                if (_StdPropType == StandardPropertyType.DESC)
                 { _Dir.Dirty = ToolboxDirtyFlags.DescExpression; }
                 else if (_StdPropType == StandardPropertyType.PARTNUM)
                 { _Dir.Dirty = ToolboxDirtyFlags.PartNumExpression; }
@@ -283,7 +283,7 @@ namespace sldtoolboxdata
                         }
                     }
                 }
-                if (_StdPropType == StandardPropertyType.DESCRIPTION)
+                if (_StdPropType == StandardPropertyType.DESC)
                 { _Dir.Dirty = ToolboxDirtyFlags.EnabledDesc; }
                 else if (_StdPropType == StandardPropertyType.PARTNUM)
                 { _Dir.Dirty = ToolboxDirtyFlags.EnabledPartNum; }

@@ -65,7 +65,7 @@ namespace sldtoolboxdata
                 {
                     m_CfgTriStateEnabled = value;
 
-                    if (_StdPropType == StandardPropertyType.DESCRIPTION)
+                    if (_StdPropType == StandardPropertyType.DESC)
                     {
                         _file.Dirty = ToolboxDirtyFlags.EnabledDesc;
                     }
@@ -114,7 +114,7 @@ namespace sldtoolboxdata
                     // "Change" value is returned as is.
                     if (!m_updateDescExpr)
                     {
-                        if (_StdPropType == StandardPropertyType.DESCRIPTION)
+                        if (_StdPropType == StandardPropertyType.DESC)
                         {
                             m_CfgUserExpression = _file.GetStringFromSolveTable("Description Expression");
                         }
@@ -139,7 +139,7 @@ namespace sldtoolboxdata
                     // the file for saving.
                     if (m_CfgUserExpression != "Change")
                     {
-                        if (_StdPropType == StandardPropertyType.DESCRIPTION)
+                        if (_StdPropType == StandardPropertyType.DESC)
                         { _file.Dirty = ToolboxDirtyFlags.DescExpression; }
                         else if (_StdPropType == StandardPropertyType.PARTNUM)
                         { _file.Dirty = ToolboxDirtyFlags.PartNumExpression; }
@@ -160,7 +160,7 @@ namespace sldtoolboxdata
                 // "Change".
                 if (m_UserExpressionValue == null || m_UserExpressionValue == "Change")
                 {
-                    if (_StdPropType == StandardPropertyType.DESCRIPTION)
+                    if (_StdPropType == StandardPropertyType.DESC)
                     {
                         m_UserExpressionValue = _file.GetStringFromSolveTable("User Description");
                     }
@@ -197,7 +197,7 @@ namespace sldtoolboxdata
                 if (value != iCfgRetainValueEnabled)
                 {
                     iCfgRetainValueEnabled = value;
-                    if (_StdPropType == StandardPropertyType.DESCRIPTION)
+                    if (_StdPropType == StandardPropertyType.DESC)
                     {
                         _file.Dirty = ToolboxDirtyFlags.EnabledDesc;
                     }

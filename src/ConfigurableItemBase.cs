@@ -7,6 +7,7 @@ namespace sldtoolboxdata
     /// Shared base for configurable items. It holds a name, a read-only flag, an error message and
     /// dirty tracking. ToString returns the name, so lists show it.
     /// </summary>
+    [Serializable]
     public abstract class ConfigurableItemBase : INotifyPropertyChanged
     {
         private string _item_name;

@@ -682,9 +682,9 @@ namespace sldtoolboxdata
                     // rows with an empty Value go; rows missing just a suffix or material stay.
                     for (int i = Values.Count - 1; i >= 0; i--)
                     {
-                        var value = Values[i];
-                        if (string.IsNullOrEmpty(value.Value))
-                            Values.Remove(value);
+                        var item = Values[i];
+                        if (string.IsNullOrEmpty(item.Value))
+                            Values.Remove(item);
                     }
                 }
                 else

@@ -839,7 +839,7 @@ namespace sldtoolboxdata
                     //fix for adding new row
                     try
                     {
-                        e.Row[_identity_field_name] = int.Parse(this._sqlitecmdGetIdentity.ExecuteScalar().ToString());
+                        e.Row[_identity_field_name] = int.Parse(_sqlitecmdGetIdentity.ExecuteScalar().ToString());
                         e.Row.AcceptChanges();
                     }
                     catch (Exception)

@@ -1,5 +1,4 @@
 using System.Windows;
-using sldcomponents;
 using System.Data.OleDb;
 
 namespace sldtoolboxdata

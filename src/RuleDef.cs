@@ -700,7 +700,7 @@ namespace sldtoolboxdata
                 {
                     if (_rule_display_type.DisplayType == RuleDisplayTypeEnum.NumericCombo ||
                         _rule_display_type.DisplayType == RuleDisplayTypeEnum.Edit ||
-                        _rule_display_type.DisplayType == RuleDisplayTypeEnum.List)
+                        _rule_display_type.DisplayType == RuleDisplayTypeEnum.StringCombo)
                     {
                         return true;
                     }
@@ -723,7 +723,7 @@ namespace sldtoolboxdata
                 if (_rule_display_type.DisplayType == RuleDisplayTypeEnum.Disabled ||
                     _rule_display_type.DisplayType == RuleDisplayTypeEnum.NumericCombo ||
                     _rule_display_type.DisplayType == RuleDisplayTypeEnum.Edit ||
-                    _rule_display_type.DisplayType == RuleDisplayTypeEnum.List)
+                    _rule_display_type.DisplayType == RuleDisplayTypeEnum.StringCombo)
                 {
                     return true;
                 }

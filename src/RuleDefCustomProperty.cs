@@ -84,7 +84,7 @@ namespace sldtoolboxdata
         {
             // A text property keeps a single edit value. Only a non-empty default is parsed into a
             // display definition, which Solve evaluates.
-            if (_custom_property_definition.Type == CustomPropertyType.eText)
+            if (_custom_property_definition.Type == CustomPropertyType.eInput)
             {
                 _edit_value = _custom_property_definition.DefaultValue;
                 if (_custom_property_definition.DefaultValue != "")
@@ -136,7 +136,7 @@ namespace sldtoolboxdata
             {
                 if (_custom_property_definition != null)
                 {
-                    if (_custom_property_definition.Type == CustomPropertyType.eText)
+                    if (_custom_property_definition.Type == CustomPropertyType.eInput)
                     {
                         _edit_value = value;
                     }
@@ -191,7 +191,7 @@ namespace sldtoolboxdata
         {
             bool isCalulatedvalue = false;
             // Parses the default again on every call. True as soon as one segment is calculated.
-            if (_custom_property_definition.Type == CustomPropertyType.eText && _custom_property_definition.DefaultValue != null && _custom_property_definition.DefaultValue !="")
+            if (_custom_property_definition.Type == CustomPropertyType.eInput && _custom_property_definition.DefaultValue != null && _custom_property_definition.DefaultValue !="")
             {
                 DisplayValueDefinition display_value_definition = new DisplayValueDefinition(_custom_property_definition.DefaultValue);
                 if (display_value_definition != null)
@@ -226,7 +226,7 @@ namespace sldtoolboxdata
             get 
             {
                 List<string> list = new List<string>();
-                if (_custom_property_definition.Type == CustomPropertyType.eText)
+                if (_custom_property_definition.Type == CustomPropertyType.eInput)
                 {
                     list.Add(_edit_value);
                 }
@@ -263,7 +263,7 @@ namespace sldtoolboxdata
             // -------------------------------------------
             // Edit values are much easier...
             // -------------------------------------------
-            if (_custom_property_definition != null && _custom_property_definition.Type == CustomPropertyType.eText)
+            if (_custom_property_definition != null && _custom_property_definition.Type == CustomPropertyType.eInput)
             {
                 // Captured before the edit value is overwritten with the default below.
                 string oldvalue = CurrentValue;
@@ -318,7 +318,7 @@ namespace sldtoolboxdata
                         // A text property with NewCfgPerValue accepts any explicit value when old
                         // values are kept.
                         if (Values != null &&
-                             _custom_property_definition.Type == CustomPropertyType.eText &&
+                             _custom_property_definition.Type == CustomPropertyType.eInput &&
                             _custom_property_definition.NewCfgPerValue &&
                             eSolveMethod == SolveValueMethod.eUseOldValue)
                         {
@@ -384,7 +384,7 @@ namespace sldtoolboxdata
             { 
                 if (_parent != null)
                     return true;
-                if (_custom_property_definition.Type == CustomPropertyType.eText)
+                if (_custom_property_definition.Type == CustomPropertyType.eInput)
                     return true;
                 if (_custom_property_definition.AddAsCfgProperty && _parent == null)
                     return true;

@@ -244,7 +244,7 @@ namespace sldtoolboxdata
 
                     if (rrc.CustomPropertyDefinition != null)
                     {
-                        if (rrc.CustomPropertyDefinition.Type == CustomPropertyType.eText)
+                        if (rrc.CustomPropertyDefinition.Type == CustomPropertyType.eInput)
                         {
                             if (rrc.CustomPropertyDefinition.NewCfgPerValue == true)
                             {
@@ -548,9 +548,9 @@ namespace sldtoolboxdata
             // Outside searches read the body diameter and inside searches read the thread
             // diameter.
             if (!bInsideDiameter)
-                diameterParam = (RuleDef)this.FindByParameterType(ParameterType.eBodyDiameter);
+                diameterParam = (RuleDef)this.FindByParameterType(ParameterType.eDiameterExternal);
             else
-                diameterParam = (RuleDef)this.FindByParameterType(ParameterType.eThreadDiameter);
+                diameterParam = (RuleDef)this.FindByParameterType(ParameterType.eDiameterInternal);
 
             if (null != diameterParam)
             {
@@ -921,7 +921,7 @@ namespace sldtoolboxdata
                             RuleDefCustomProperty rrc = rdBase as RuleDefCustomProperty;
 
                             if (rrc.CustomPropertyDefinition != null &&
-                                rrc.CustomPropertyDefinition.Type == CustomPropertyType.eText &&
+                                rrc.CustomPropertyDefinition.Type == CustomPropertyType.eInput &&
                                  rrc.CustomPropertyDefinition.NewCfgPerValue == false)
                             {
                                 // Calculated values are skipped unless they have special syntax;
@@ -968,7 +968,7 @@ namespace sldtoolboxdata
                             RuleDefCustomProperty rrc = rdBase as RuleDefCustomProperty;
 
                             if (rrc.CustomPropertyDefinition != null &&
-                                rrc.CustomPropertyDefinition.Type == CustomPropertyType.eText &&
+                                rrc.CustomPropertyDefinition.Type == CustomPropertyType.eInput &&
                                  rrc.CustomPropertyDefinition.NewCfgPerValue == false &&
                                  rrc.IsCalulatedValue() == false)
                             {

@@ -34,7 +34,7 @@ namespace sldtoolboxdata
 				Database.ExecuteSQL("create unique index tblInd on SW_SFGeneric([Standard])", ref strErr);
 			}
 
-			this.Open("Select * from SW_SFGeneric", Utility.DbRecordsetConnectionType.ReadWrite);
+			this.Open("Select * from SW_SFGeneric", false);
 		}
 
 		#endregion
@@ -108,7 +108,7 @@ namespace sldtoolboxdata
 
 			// If the table does not exist or the open fails, every field keeps its default: zero
 			// for the ints and null for the strings.
-			if (this.Open("select * from SW_SFSettings", Utility.DbRecordsetConnectionType.ReadOnly))
+			if (this.Open("select * from SW_SFSettings", true))
 			{
 				//we want only 1 settings in this table...
 				_show_washer_sizes = GetFieldValueInt("ShowWasherSizes");
@@ -151,7 +151,7 @@ namespace sldtoolboxdata
 			// Determine whether there is any data. If so we will edit it, if not we will create
 			// a new record for these values.
 			string sSQL = "Select * from  SW_SFSettings";
-			Open(sSQL, Utility.DbRecordsetConnectionType.ReadWrite);
+			Open(sSQL, false);
 
 			// Only the first row is ever read or written, so the table is treated as holding a
 			// single settings record.
@@ -269,7 +269,7 @@ namespace sldtoolboxdata
             string sSQL = "Select * from  SW_ToolboxSettings";
             // A missing table or a failed open leaves all fields at their defaults: empty mode,
             // false flags and null strings.
-            if (this.Open(sSQL, Utility.DbRecordsetConnectionType.ReadOnly))
+            if (this.Open(sSQL, true))
             {
                 m_szCreatePartMode = GetFieldValueInt("CreatePartMode");
                 m_lWritingReadOnlyDocStatus = GetFieldValueBool("WritingReadOnlyDocStatus");
@@ -323,7 +323,7 @@ namespace sldtoolboxdata
                 string sSQL = "Select * from  SW_ToolboxSettings";
                 // Converting column types changes the table, so the recordset is reopened in
                 // read-write mode before values are written.
-                this.Open(sSQL, Utility.DbRecordsetConnectionType.ReadWrite);
+                this.Open(sSQL, false);
             }
 
             // The table is checked again after the repair; false means at least one column could
@@ -361,7 +361,7 @@ namespace sldtoolboxdata
 			// Determine whether there is any data. If so we will edit it, if not we will create
 			// a new record for these values.
 			string sSQL = "Select * from  SW_ToolboxSettings";
-			Open(sSQL, Utility.DbRecordsetConnectionType.ReadWrite);
+			Open(sSQL, false);
 
 			// An empty table gets a new row; otherwise the first row is edited, so only one
 			// settings record is kept.

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Text;
 using System.IO;
-using sldcomponents;
 using System.Data.SQLite;
 
 using System.Runtime.InteropServices;

@@ -209,7 +209,7 @@ namespace sldtoolboxdata
                                 {
                                     rd.AddSolidworksFile(f.FullName.ToLower());
                                 }
-                                DocNotification res = tbf.Load(f.FullName,false);
+                                ErrorEnums res = tbf.Load(f.FullName,false);
                                 // A file is kept only if it loads, has a dataset and is not
                                 // obsolete. Files that fail any of these stay registered with the
                                 // root but never appear as children.
@@ -279,7 +279,7 @@ namespace sldtoolboxdata
                                 {
                                     rd.AddSolidworksFile(f.FullName.ToLower());
                                 }
-                                DocNotification res = tbf.Load(f.FullName, false);
+                                ErrorEnums res = tbf.Load(f.FullName, false);
                                 // Unlike the other loading constructor, this one does not check
                                 // IsObsolete and does not pass a document manager to the files.
                                 if ((int)res == (int)ErrorEnums.eOk && tbf.HasDataset)
@@ -330,7 +330,7 @@ namespace sldtoolboxdata
                     {
                         Children.Add(new ToolboxDirectory(dir, eFilter));
                     }
-                    else if (eFilter == FileFilter.eAllFilters)
+                    else if (eFilter == FileFilter.eAllItems)
                     {
                         Children.Add(new ToolboxDirectory(dir, eFilter));
                     }
@@ -360,7 +360,7 @@ namespace sldtoolboxdata
                     {
                         Children.Add(tbf);
                     }
-                    else if (eFilter == FileFilter.eAllFilters)
+                    else if (eFilter == FileFilter.eAllItems)
                     {
                         Children.Add(tbf);
                     }

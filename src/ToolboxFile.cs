@@ -319,7 +319,7 @@ namespace sldtoolboxdata
         public ErrorEnums Load(string sPartFilename, PDMWEToolBoxUtils pdmUtils,
                                GetLatestOptions eGetLatestOptions)
         {
-            if (pdmUtils != null && pdmUtils.IsValid() && (eGetLatestOptions != GetLatestOptions.doNotContacVault))
+            if (pdmUtils != null && pdmUtils.IsValid() && (eGetLatestOptions != GetLatestOptions.eDontGetLatest))
             {
                 ErrorEnums eReturnFromCVCiAPI = ErrorEnums.eOk;
 
@@ -2549,14 +2549,14 @@ namespace sldtoolboxdata
                         if (swDoc1 != null)
                         {
                             swDoc1.CloseDoc();
-                            Marshal.ReleaseComObject(swDoc1);
+                            ComObjectUtil.ReleaseComObject(swDoc1);
                         }
 
                         // A Document Manager instance created here is released here. A cached one
                         // belongs to the caller and is left alone.
                         if (iDocManagerApp == null && pApp != null)
                         {
-                            Marshal.ReleaseComObject(pApp);
+                            ComObjectUtil.ReleaseComObject(pApp);
                         }
                    
                 } 
@@ -2604,12 +2604,12 @@ namespace sldtoolboxdata
                     if (swDoc1 != null)
                     {
                         swDoc1.CloseDoc();
-                        Marshal.ReleaseComObject(swDoc1);
+                        ComObjectUtil.ReleaseComObject(swDoc1);
                     }
 
                     if (iDocManagerApp == null && pApp != null)
                     {
-                        Marshal.ReleaseComObject(pApp);
+                        ComObjectUtil.ReleaseComObject(pApp);
                     }
                 }
             }
@@ -2961,7 +2961,7 @@ namespace sldtoolboxdata
                 storage.setInitToolboxLibFlag(iInitToolboxLibrary);
                 if (iCustomProperties == null)
                 {
-                    storage.ReadBothDataset(ref iDataSet, ref iCustomProperties);
+                    retErr = storage.ReadBothDataset(ref iDataSet, ref iCustomProperties);
                     if (retErr != ErrorEnums.eOk)
                     {
                         ErrorMessage = retErr.ToString() + ": " + storage.ErrorMessage;
@@ -3183,7 +3183,7 @@ namespace sldtoolboxdata
             GridValues  griValue1 = new GridValues(sGridValue1);
             GridValues  griValue2 = new GridValues(sGridValue2);
             int row = 0;
-            foreach (var kvp in griValue1)
+            foreach (KeyValuePair<string, string> kvp in griValue1)
             {
                 try
                 {

@@ -134,12 +134,12 @@ namespace sldtoolboxdata
                 // CWE-950984, after some testing, it was found that the move, copy files, and files marked as toolbox
                 // files are the only flgs that are allowed to overwrite other flags. Since a move calls a copy internally, 
                 // we need to make sure that if it's "FileCopied" that it doesn't overwrite "FileMoved".
-                if (value == ToolboxDirtyFlags.Clean)
+                if (value == ToolboxDirtyFlags.None)
                 {
                     iDirtyFlag = value;
                     return;
                 }
-                else if (iDirtyFlag == ToolboxDirtyFlags.Clean)
+                else if (iDirtyFlag == ToolboxDirtyFlags.None)
                 {
                     iDirtyFlag = value;
                 }

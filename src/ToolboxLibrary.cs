@@ -16,7 +16,7 @@ using sldtoolboxdata;
 using System.Data;
 using System.Security.Principal;
 using System.Text.RegularExpressions;
-using sldtoolboxConfigureAddin;
+using sldtoolboxconfigureaddin;
 
 namespace sldtoolboxdata
 {
@@ -1631,7 +1631,7 @@ namespace sldtoolboxdata
 
             // Get or create the subfolder
             IToolboxDirectory theDirectory = iToolboxDirectory.CreateDirectory(sRelativePath);
-            ToolboxFile pastedFile = theDirectory.PasteItem(tbf, sDestinationBaseFolder, false) as ToolboxFile;
+            ToolboxFile pastedFile = ((ToolboxItemBase)theDirectory).PasteItem(tbf, sDestinationBaseFolder, false) as ToolboxFile;
             sNewPartNumberID = pastedFile.PartNumberID;
             return ErrorEnums.eOk;
         }
@@ -1755,6 +1755,58 @@ namespace sldtoolboxdata
         public override string Evaluate(string inputExpression)
         {
             return null;
+        }
+
+        // The library's only child is its root directory: these forward to it.
+        public override string Title
+        {
+            get { return iToolboxDirectory?.Title; }
+            set { if (iToolboxDirectory != null) iToolboxDirectory.Title = value; }
+        }
+
+        public override bool Enabled
+        {
+            get { return iToolboxDirectory != null && iToolboxDirectory.Enabled; }
+            set { if (iToolboxDirectory != null) iToolboxDirectory.Enabled = value; }
+        }
+
+        public override bool? TriStateEnabled
+        {
+            get { return iToolboxDirectory?.TriStateEnabled; }
+            set { if (iToolboxDirectory != null) iToolboxDirectory.TriStateEnabled = value; }
+        }
+
+        public override bool? AllowCustomConfigName
+        {
+            get { return iToolboxDirectory?.AllowCustomConfigName; }
+            set { if (iToolboxDirectory != null) iToolboxDirectory.AllowCustomConfigName = value; }
+        }
+
+        public override bool? AllowCustomDesignation
+        {
+            get { return iToolboxDirectory?.AllowCustomDesignation; }
+            set { if (iToolboxDirectory != null) iToolboxDirectory.AllowCustomDesignation = value; }
+        }
+
+        public override bool ShowAllowCustomConfigName
+        {
+            get { return iToolboxDirectory != null && iToolboxDirectory.ShowAllowCustomConfigName; }
+        }
+
+        public override bool ShowAllowCustomDesignation
+        {
+            get { return iToolboxDirectory != null && iToolboxDirectory.ShowAllowCustomDesignation; }
+        }
+
+        public override System.Collections.ObjectModel.ObservableCollection<CustomPropertyApplication> CustomProperties
+        {
+            get { return iToolboxDirectory?.CustomProperties; }
+        }
+
+        public override int Color
+        {
+            get { return iToolboxDirectory != null ? iToolboxDirectory.Color : 0; }
+            set { if (iToolboxDirectory != null) iToolboxDirectory.Color = value; }
         }
 
         #endregion
@@ -2101,10 +2153,10 @@ namespace sldtoolboxdata
                 excelSheetNames.Add(xlWsNew.Name);
             }
             m_Workbooks.Close();
-            Marshal.ReleaseComObject(m_Workbook);
-            Marshal.ReleaseComObject(m_Workbooks);
+            ComObjectUtil.ReleaseComObject(m_Workbook);
+            ComObjectUtil.ReleaseComObject(m_Workbooks);
             m_ExcelApp.Quit();
-            while (Marshal.ReleaseComObject(m_ExcelApp) != 0) ;
+            while (ComObjectUtil.ReleaseComObject(m_ExcelApp) != 0) ;
             m_ExcelApp = null; m_Workbook = null; m_Workbooks = null;
 
         }
@@ -2432,16 +2484,16 @@ namespace sldtoolboxdata
                             if (sSaveAsDestination != null && sSaveAsDestination != "")
                             {
                                 workSheet.SaveAs(sSaveAsDestination, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-                                Marshal.ReleaseComObject(workSheet);
+                                ComObjectUtil.ReleaseComObject(workSheet);
                             }
                         }
                     }
                     m_Workbook.Close(true, sSaveAsDestination, Missing.Value);
                     m_Workbooks.Close();
-                    Marshal.ReleaseComObject(m_Workbook);
-                    Marshal.ReleaseComObject(m_Workbooks);
+                    ComObjectUtil.ReleaseComObject(m_Workbook);
+                    ComObjectUtil.ReleaseComObject(m_Workbooks);
                     m_ExcelApp.Quit();
-                    while (Marshal.ReleaseComObject(m_ExcelApp) != 0) ;
+                    while (ComObjectUtil.ReleaseComObject(m_ExcelApp) != 0) ;
                     m_ExcelApp = null; m_Workbook = null; m_Workbooks = null;
 
                     removeUnwantedSheets(sSaveAsDestination);
@@ -2559,10 +2611,10 @@ namespace sldtoolboxdata
                     }
                     m_Workbook.Save();
                     m_Workbooks.Close();
-                    Marshal.ReleaseComObject(m_Workbook);
-                    Marshal.ReleaseComObject(m_Workbooks);
+                    ComObjectUtil.ReleaseComObject(m_Workbook);
+                    ComObjectUtil.ReleaseComObject(m_Workbooks);
                     m_ExcelApp.Quit();
-                    while (Marshal.ReleaseComObject(m_ExcelApp) != 0) ;
+                    while (ComObjectUtil.ReleaseComObject(m_ExcelApp) != 0) ;
                     m_ExcelApp = null; m_Workbook = null; m_Workbooks = null;
                 }
 
@@ -2574,7 +2626,7 @@ namespace sldtoolboxdata
                 if (m_ExcelApp != null)
                 {
                     m_ExcelApp.Quit();
-                    while (Marshal.ReleaseComObject(m_ExcelApp) != 0) ;
+                    while (ComObjectUtil.ReleaseComObject(m_ExcelApp) != 0) ;
                 }
                 m_ExcelApp = null;
             }
@@ -2606,10 +2658,10 @@ namespace sldtoolboxdata
             }
             m_Workbook.Save();
             m_Workbooks.Close();
-            Marshal.ReleaseComObject(m_Workbook);
-            Marshal.ReleaseComObject(m_Workbooks);
+            ComObjectUtil.ReleaseComObject(m_Workbook);
+            ComObjectUtil.ReleaseComObject(m_Workbooks);
             m_ExcelApp.Quit();
-            while (Marshal.ReleaseComObject(m_ExcelApp) != 0) ;
+            while (ComObjectUtil.ReleaseComObject(m_ExcelApp) != 0) ;
             m_ExcelApp = null; m_Workbook = null; m_Workbooks = null;
         }
         internal Boolean isDirectoryWriteable(string path)
@@ -2751,7 +2803,7 @@ namespace sldtoolboxdata
             if (pGLOBALDocManagerApp != null)
             {
                 // Release the resoruces
-                Marshal.ReleaseComObject(pGLOBALDocManagerApp);
+                ComObjectUtil.ReleaseComObject(pGLOBALDocManagerApp);
                 pGLOBALDocManagerApp = null;
             }
         }

@@ -229,7 +229,7 @@ namespace sldtoolboxdata
                     if (rule is RuleDefCustomProperty)
                     {
                         RuleDefCustomProperty rl = rule as RuleDefCustomProperty;
-                        if (rl.CustomPropertyDefinition != null && rl.CustomPropertyDefinition.Type == CustomPropertyType.eInputText)
+                        if (rl.CustomPropertyDefinition != null && rl.CustomPropertyDefinition.Type == CustomPropertyType.eInput)
                             return true;
                     }
                 }

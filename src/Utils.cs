@@ -1,4 +1,3 @@
-using Interop.SWEdmLib;
 using System;
 using System.Runtime.InteropServices;
 
@@ -613,5 +612,107 @@ namespace sldtoolboxdata
         [MarshalAs(UnmanagedType.LPWStr)]
         private string pwcsname;
 
+    }
+
+    /// <summary>
+    /// OLE result codes; only success or failure is tested (HRESULT_UTILITY).
+    /// </summary>
+    [ComVisible(false)]
+    public enum HRESULT : int
+    {
+        S_OK = 0,
+        S_FALSE = 1,
+        E_NOTIMPL = unchecked((int)0x80004001),
+        E_FAIL = unchecked((int)0x80004005),
+        E_INVALIDARG = unchecked((int)0x80070057),
+        STG_E_FILENOTFOUND = unchecked((int)0x80030002),
+        STG_E_ACCESSDENIED = unchecked((int)0x80030005),
+        STG_E_INVALIDFUNCTION = unchecked((int)0x80030001),
+        STG_E_FILEALREADYEXISTS = unchecked((int)0x80030050),
+    }
+
+    /// <summary>
+    /// Structured storage access, sharing and creation flags.
+    /// </summary>
+    [Flags]
+    [ComVisible(false)]
+    public enum STGM : uint
+    {
+        STGM_READ = 0x00000000,
+        STGM_WRITE = 0x00000001,
+        STGM_READWRITE = 0x00000002,
+        STGM_SHARE_DENY_NONE = 0x00000040,
+        STGM_SHARE_DENY_READ = 0x00000030,
+        STGM_SHARE_DENY_WRITE = 0x00000020,
+        STGM_SHARE_EXCLUSIVE = 0x00000010,
+        STGM_PRIORITY = 0x00040000,
+        STGM_CREATE = 0x00001000,
+        STGM_CONVERT = 0x00020000,
+        STGM_FAILIFTHERE = 0x00000000,
+        STGM_DIRECT = 0x00000000,
+        STGM_TRANSACTED = 0x00010000,
+        STGM_DELETEONRELEASE = 0x04000000,
+    }
+
+    /// <summary>
+    /// Variant type of a property value (16 bits).
+    /// </summary>
+    [ComVisible(false)]
+    public enum VARTYPE : short
+    {
+        VT_EMPTY = 0,
+        VT_NULL = 1,
+        VT_I2 = 2,
+        VT_I4 = 3,
+        VT_R4 = 4,
+        VT_R8 = 5,
+        VT_CY = 6,
+        VT_DATE = 7,
+        VT_BSTR = 8,
+        VT_ERROR = 10,
+        VT_BOOL = 11,
+        VT_VARIANT = 12,
+        VT_UI1 = 17,
+        VT_UI2 = 18,
+        VT_UI4 = 19,
+        VT_I8 = 20,
+        VT_UI8 = 21,
+        VT_LPSTR = 30,
+        VT_LPWSTR = 31,
+        VT_FILETIME = 64,
+        VT_BLOB = 65,
+        VT_CLSID = 72,
+    }
+
+    /// <summary>
+    /// Property set statistics, filled by IPropertyStorage.Stat.
+    /// </summary>
+    [ComVisible(false)]
+    [StructLayout(LayoutKind.Sequential)]
+    public class STATPROPSETSTG
+    {
+        public Guid fmtid;
+        public Guid clsid;
+        public uint grfFlags;
+        public System.Runtime.InteropServices.ComTypes.FILETIME mtime;
+        public System.Runtime.InteropServices.ComTypes.FILETIME ctime;
+        public System.Runtime.InteropServices.ComTypes.FILETIME atime;
+        public uint dwOSVersion;
+    }
+
+    /// <summary>
+    /// Property set statistics, as returned by IEnumSTATPROPSETSTG.
+    /// </summary>
+    [ComVisible(false)]
+    [StructLayout(LayoutKind.Sequential)]
+    public struct STATPROPSETSTG_S
+    {
+        public Guid fmtid;
+        public Guid clsid;
+        public uint grfFlags;
+        public System.Runtime.InteropServices.ComTypes.FILETIME mtime;
+        public System.Runtime.InteropServices.ComTypes.FILETIME ctime;
+        public System.Runtime.InteropServices.ComTypes.FILETIME atime;
+        public uint dwOSVersion;
     }
 }

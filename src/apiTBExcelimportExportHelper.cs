@@ -26,7 +26,7 @@ namespace sldtoolboxdata
             string theVal = "";
             if (thisCell.Value2 != null)
                 theVal = thisCell.Value2.ToString();
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(thisCell);
+            ComObjectUtil.ReleaseComObject(thisCell);
             thisCell = null;
             return theVal;
         }
@@ -113,7 +113,7 @@ namespace sldtoolboxdata
 
                 Excel.Range stringRange = workSheet.Range["A1", GetRange(nRows, nCols)];
                 stringRange.NumberFormat = "@";
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(stringRange);
+                ComObjectUtil.ReleaseComObject(stringRange);
 
                 // If we have more rows than excel can hold, we cannot export any more rows.
                 int currentRow;
@@ -149,9 +149,9 @@ namespace sldtoolboxdata
 
                                 Excel.Font currentFont = thisCell.Font;
                                 currentFont.Bold = true;
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(currentFont);
+                                ComObjectUtil.ReleaseComObject(currentFont);
                                 thisCell.Value2 = dcol.Caption;
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(thisCell);
+                                ComObjectUtil.ReleaseComObject(thisCell);
                             }
                         }
                         startRow += 2; // skip one row to show some offset from our heading
@@ -186,7 +186,7 @@ namespace sldtoolboxdata
                     Excel.Range rr2 = workSheet.Range[curRange, curRangeLoc];
                     object nonMissing = System.Reflection.Missing.Value;
                     rr2.set_Value(nonMissing, curArray);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rr2);
+                    ComObjectUtil.ReleaseComObject(rr2);
 
                     startRow++;
                 }
@@ -197,7 +197,7 @@ namespace sldtoolboxdata
                     curRange = GetRange(1, colCount);
                     Excel.Range thisColumn = workSheet.Range[curRange, curRange];
                     thisColumn.EntireColumn.AutoFit();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(thisColumn);
+                    ComObjectUtil.ReleaseComObject(thisColumn);
                 }
 
                 // if this file exists, delete it first, this is allowed.
@@ -208,11 +208,11 @@ namespace sldtoolboxdata
                 workBooks.Close();
 
                 // release interop handle where necessary
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(workSheet);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(workBook);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(workBooks);
+                ComObjectUtil.ReleaseComObject(workSheet);
+                ComObjectUtil.ReleaseComObject(workBook);
+                ComObjectUtil.ReleaseComObject(workBooks);
                 excelApp.Quit();
-                while (System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp) != 0)
+                while (ComObjectUtil.ReleaseComObject(excelApp) != 0)
                 {
                     // do nothing
                 }
@@ -415,11 +415,11 @@ namespace sldtoolboxdata
                                             if (rdcp.DisplayType != RuleDisplayTypeEnum.Hidden)
                                             {
                                                 if (rdcp.CustomPropertyDefinition.NewCfgPerValue &&
-                                                    rdcp.CustomPropertyDefinition.Type == CustomPropertyType.eText)
+                                                    rdcp.CustomPropertyDefinition.Type == CustomPropertyType.eInput)
                                                     continue;
                                                 if ((rdcp.CustomPropertyDefinition.NewCfgPerValue == false) &&
                                                     (rdcp.CustomPropertyDefinition.AddAsCfgProperty == false) &&
-                                                    (rdcp.CustomPropertyDefinition.Type == CustomPropertyType.eText))
+                                                    (rdcp.CustomPropertyDefinition.Type == CustomPropertyType.eInput))
                                                     continue;
                                                 // choice list values cannot be edited in the spread sheet
                                                 if ((rdcp.CustomPropertyDefinition.NewCfgPerValue == false) &&
@@ -447,9 +447,9 @@ namespace sldtoolboxdata
                     workBooks.Close();
 
                     // release interop handle where necessary
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(workSheet);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(workBook);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(workBooks);
+                    ComObjectUtil.ReleaseComObject(workSheet);
+                    ComObjectUtil.ReleaseComObject(workBook);
+                    ComObjectUtil.ReleaseComObject(workBooks);
                     workSheet = null;
 
                     try
@@ -472,7 +472,7 @@ namespace sldtoolboxdata
                 
                 // Close our Excel application
                 excelApp.Quit();
-                while (System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp) != 0)
+                while (ComObjectUtil.ReleaseComObject(excelApp) != 0)
                 {
                     // do nothing
                 }
@@ -489,7 +489,7 @@ namespace sldtoolboxdata
                 if (excelApp != null)
                 {
                     excelApp.Quit();
-                    while (System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp) != 0)
+                    while (ComObjectUtil.ReleaseComObject(excelApp) != 0)
                     {
                         // do nothing
                     }

@@ -50,7 +50,7 @@ namespace sldtoolboxdata
 
                     if (string.IsNullOrEmpty(DataRow))
                     {
-                        if (derr == DataErrorType_e.eDuplicateCOnfigName)
+                        if (derr == DataErrorType_e.eDuplicateConfigName)
                         {
                             DataRow = _tf.getFirstConfigNameRow(ConfigName) + ",";
                         }
@@ -70,7 +70,7 @@ namespace sldtoolboxdata
             {
                 // Duplicate-name errors get the first occurrence's row placed in front, so the
                 // entry lists both rows. Other error types keep rowPosition as given.
-                if (dataErrorType == DataErrorType_e.eDuplicateCOnfigName)
+                if (dataErrorType == DataErrorType_e.eDuplicateConfigName)
                 {
                     rowPosition = _tf.getFirstConfigNameRow(ConfigName) + "," + rowPosition;
                 }

@@ -48,21 +48,21 @@ namespace sldtoolboxdata
 					}
 				// swTboxDataset is an object
 				dsOut = iReadObject(ref theStream) as DataSet;
-				Marshal.ReleaseComObject(theStream);
+				ComObjectUtil.ReleaseComObject(theStream);
 
 				// Also deal with Property Definitions!!
 				IStream propStr = iOpenStream("swTboxCustomProperties",StorageOpenFlags.OpenReadOnly,false,false);
 				if(propStr != null)
 					{
 					cpOut = iReadObject(ref propStr) as CustomPropertyDefinitions;
-					Marshal.ReleaseComObject(propStr);
+					ComObjectUtil.ReleaseComObject(propStr);
 					}
 				// Release doc manager ptr if we have one
 				if (iOpenDmDoc != null)
 					{
 					iOpenDmDoc.Release3rdPartyStorageStore("swTboxGeneral");
 					iOpenDmDoc.CloseDoc();
-					Marshal.ReleaseComObject(iOpenDmDoc);
+					ComObjectUtil.ReleaseComObject(iOpenDmDoc);
 					iOpenDmDoc = null;
 					}
 				}
@@ -85,13 +85,13 @@ namespace sldtoolboxdata
 				}
 				// swTboxDataset is an object
 				dsOut = iReadObject(ref theStream) as DataSet;
-				Marshal.ReleaseComObject(theStream);
+				ComObjectUtil.ReleaseComObject(theStream);
 				// Release doc manager ptr if we have one
 				if (iOpenDmDoc != null)
 				{
 					iOpenDmDoc.Release3rdPartyStorageStore("swTboxGeneral");
 					iOpenDmDoc.CloseDoc();
-					Marshal.ReleaseComObject(iOpenDmDoc);
+					ComObjectUtil.ReleaseComObject(iOpenDmDoc);
 					iOpenDmDoc = null;
 				}
 			}
@@ -112,7 +112,7 @@ namespace sldtoolboxdata
 				{
 					IStream theWriteStream = iOpenStream("swTboxDataset", StorageOpenFlags.CreateIfNotFound | StorageOpenFlags.ErrorIfNotFound, false, true);
 					iWriteObject(theWriteStream, dsIn);
-					Marshal.ReleaseComObject(theWriteStream);
+					ComObjectUtil.ReleaseComObject(theWriteStream);
 					// Release doc manager ptr if we have one
 					if (iOpenDmDoc != null)
 					{
@@ -137,7 +137,7 @@ namespace sldtoolboxdata
 				if (theStream != null)
 				{
 					cpOut = iReadObject(ref theStream) as CustomPropertyDefinitions;
-					Marshal.ReleaseComObject(theStream);
+					ComObjectUtil.ReleaseComObject(theStream);
 				}
 			}
 			catch (DataSetLoadException dlsex)
@@ -155,7 +155,7 @@ namespace sldtoolboxdata
 			{
 				IStream theWriteStream = iOpenStream("swTboxCustomProperties", StorageOpenFlags.CreateIfNotFound | StorageOpenFlags.ErrorIfNotFound, false, true);
 				iWriteObject(theWriteStream, cpIn);
-				Marshal.ReleaseComObject(theWriteStream);
+				ComObjectUtil.ReleaseComObject(theWriteStream);
 				iDirty = true;
 			}
 			catch (DataSetLoadException dlsex)
@@ -188,7 +188,7 @@ namespace sldtoolboxdata
 					if (pDMDoc != null)
 					{
 						pDMDoc.CloseDoc();
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(pDMDoc);
+						ComObjectUtil.ReleaseComObject(pDMDoc);
 					}
 						swStoragePtr.Stop();
 				}
@@ -242,7 +242,7 @@ namespace sldtoolboxdata
 					if (hDoc != null)
 					{
 						hDoc.CloseDoc();
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(hDoc);
+						ComObjectUtil.ReleaseComObject(hDoc);
 					}
 				}
 			} catch (System.Exception) {
@@ -275,7 +275,7 @@ namespace sldtoolboxdata
 					previewImg.BeginInit(); //call to begin
 					previewImg.StreamSource = iReadMemoryStream(ref theStream); //assign the stream to the return
 					previewImg.EndInit(); //call end
-					Marshal.ReleaseComObject(theStream);
+					ComObjectUtil.ReleaseComObject(theStream);
 				}
 
 			}
@@ -512,14 +512,14 @@ namespace sldtoolboxdata
 						{
 							if (iStgSwTboxGeneral != null)
 							{
-								Marshal.ReleaseComObject(iStgSwTboxGeneral);
+								ComObjectUtil.ReleaseComObject(iStgSwTboxGeneral);
 								iStgSwTboxGeneral = null;
 							}
 							bool bReadOnly = (stgOpenFlags & StorageOpenFlags.OpenReadOnly) == StorageOpenFlags.OpenReadOnly;
 							iStgSwTboxGeneral = iModDocExt.IGet3rdPartyStorageStore("swTboxGeneral", !bReadOnly) as IStorage;
 						}
 					}
-					Marshal.ReleaseComObject(swApp);
+					ComObjectUtil.ReleaseComObject(swApp);
 				}
 				if (iStgSwTboxGeneral == null)
 				{
@@ -544,7 +544,7 @@ namespace sldtoolboxdata
 					return false;
 				}
 				// Dont' need the stream
-				 Marshal.ReleaseComObject(theStream);
+				 ComObjectUtil.ReleaseComObject(theStream);
 			}
 			catch (DataSetLoadException dlsex)
 			{
@@ -752,42 +752,42 @@ namespace sldtoolboxdata
 			if (iModDocExt != null)
 			{
 				iModDocExt.IRelease3rdPartyStorageStore("swTboxGeneral");
-				Marshal.ReleaseComObject(iModDocExt);
+				ComObjectUtil.ReleaseComObject(iModDocExt);
 			}
 
 			if (iModDoc != null)
 			{
-				Marshal.ReleaseComObject(iModDoc);
+				ComObjectUtil.ReleaseComObject(iModDoc);
 			}
 			if (iOpenDmDoc != null)
 			{
-				Marshal.ReleaseComObject(iOpenDmDoc);
+				ComObjectUtil.ReleaseComObject(iOpenDmDoc);
 			}
 			if (pDmDoc != null)
 			{
 				pDmDoc.CloseDoc();
-				Marshal.ReleaseComObject(pDmDoc);
+				ComObjectUtil.ReleaseComObject(pDmDoc);
 				pDmDoc = null;
 			}
 			if (iStgRoot != null)
 			{
 				iReleaseIStorageObject(iStgRoot);
-				Marshal.ReleaseComObject(iStgRoot);
+				ComObjectUtil.ReleaseComObject(iStgRoot);
 			}
 			if (iStgThirdPtyStore != null)
 			{
 				iReleaseIStorageObject(iStgThirdPtyStore);
-				Marshal.ReleaseComObject(iStgThirdPtyStore);
+				ComObjectUtil.ReleaseComObject(iStgThirdPtyStore);
 			}
 
 			if (iStgSwTboxGeneral != null)
 			{
 				iReleaseIStorageObject(iStgSwTboxGeneral);
-				Marshal.ReleaseComObject(iStgSwTboxGeneral);
+				ComObjectUtil.ReleaseComObject(iStgSwTboxGeneral);
 			}
 			if (pDocManagerApp != null && !doNotRelaseDocManager)
 			{
-				Marshal.ReleaseComObject(pDocManagerApp);
+				ComObjectUtil.ReleaseComObject(pDocManagerApp);
 			}
 		}
 

@@ -1,0 +1,11 @@
+using System;
+
+namespace sldtoolboxdata
+{
+    public class CfgItemPartNumber : ConfigurableItemBase
+    {
+        public CfgItemPartNumber(ToolboxItemBase tib) { throw new NotImplementedException(); }
+
+        public override bool Test() { throw new NotImplementedException(); }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace sldtoolboxconfigureaddin
+{
+    public class importDataTableError
+    {
+        public void AddError(string sText, string sExpected, string sActual, string sSheetPos) { throw new NotImplementedException(); }
+    }
+}
