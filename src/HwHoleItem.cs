@@ -136,8 +136,8 @@ namespace sldtoolboxdata
         }
 
         /// <summary>
-        /// Returns false for the excluded tables or when the query cannot be opened. In both cases
-        /// bIsEnabled is left unchanged.
+        /// Returns false for the excluded tables, when the query cannot be opened or when no such
+        /// size is stored. In each case bIsEnabled is left unchanged.
         /// </summary>
         public bool GetEnableSizeFromSizeTable(string sizeIn, string pitchIn, ref bool bIsEnabled)
         {
@@ -162,7 +162,7 @@ namespace sldtoolboxdata
 
             using (DbRecordset recordset = new DbRecordset(this.Database))
             {
-                if (recordset != null && recordset.Open(sqlQuery))
+                if (recordset != null && recordset.Open(sqlQuery) && !recordset.IsEOF())
                 {
                     bIsEnabled = recordset.GetFieldValueBool("Enabled");
                 }

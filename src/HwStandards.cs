@@ -77,6 +77,16 @@ namespace sldtoolboxdata
 				string err = string.Empty;
                 if (!oCopyMaker.CopyStandard(stdToCopy, sNewStandardName, ref err))
 					return false;
+				// The copy joins the loaded tree, so it is found by its name without a reload.
+				using (RsStandards rs = new RsStandards(Database, "Select * from standards where [hasholes]=true order by [OrderId], [name]", true))
+				{
+					while (rs.IsEOF() == false)
+					{
+						if (rs.Name == sNewStandardName)
+							Children.Add(new HwStandard(Database, rs, this));
+						rs.MoveNext();
+					}
+				}
 			}
 			catch (Exception)
 			{
@@ -95,9 +105,9 @@ namespace sldtoolboxdata
                 if (oCopyMaker.DeleteStandard(stdToDelete, bDeleteParts, ref err))
                     bDeleted = true;
 
-                // The node is removed even when the database delete fails, so the tree can drop a
-                // standard that is still stored.
-                this.Children.Remove(stdToDelete);
+                // Only a standard deleted from the database leaves the tree.
+                if (bDeleted)
+                    this.Children.Remove(stdToDelete);
             }
             catch (Exception)
             {

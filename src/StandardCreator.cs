@@ -255,12 +255,19 @@ namespace sldtoolboxdata
 
 							if (_all_stds.Database.IsSQLite)
 							{
-								//create the actual tables in Sqlite and copy the data
-								_all_stds.Database.ExecuteSQL("CREATE TABLE [" + sNewTableName + "] AS SELECT * FROM [" + sTableName + "]", ref sErrorMessage);
+								//create the actual tables in Sqlite with the source's own column definitions, so the
+								//copy keeps its primary key for the edits below, and copy the data
+								using (SQLiteCommand cmd = new SQLiteCommand("SELECT [sql] FROM [sqlite_master] WHERE [type]='table' AND [name]=@name", _all_stds.Database.DbSQLiteConn))
+								{
+									cmd.Parameters.AddWithValue("@name", sTableName);
+									string sCreate = cmd.ExecuteScalar().ToString();
+									_all_stds.Database.ExecuteSQL("CREATE TABLE [" + sNewTableName + "] " + sCreate.Substring(sCreate.IndexOf('(')), ref sErrorMessage);
+								}
+								_all_stds.Database.ExecuteSQL("INSERT INTO [" + sNewTableName + "] SELECT * FROM [" + sTableName + "]", ref sErrorMessage);
 							}
 							else
 							{
-								// SELECT INTO likewise copies data without indexes or a primary
+								// SELECT INTO copies data without indexes or a primary
 								// key.
 								_all_stds.Database.ExecuteSQL("select [" + sTableName + "].* into [" + sNewTableName + "] from [" + sTableName + "]", ref sErrorMessage);
 							}

@@ -1966,7 +1966,8 @@ namespace sldtoolboxdata
                 if (hwHole != null)
                 {
                     hwHole.TriStateEnabled = bIsEnabled;
-                    hwHole.Save();
+                    // Saved from the top, since the ancestors' state may have changed with it.
+                    _Hw_tree.Save();
                 }
                 else
                 {

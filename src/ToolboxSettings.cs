@@ -1041,13 +1041,15 @@ namespace sldtoolboxdata
 
         /// <summary>
         /// Each call builds a new selection and subscribes the handler to it, then preselects the
-        /// current generic fastener.
+        /// current generic fastener when the library holds one.
         /// </summary>
         public void updateSmartFasteners()
         {
             iToolboxDirectorySelection = new ToolboxDirectorySelection(AppUtils.ToolboxLibrary.ToolboxDirectory, null);
             iToolboxDirectorySelection.OnSmartFastenerChanged += new ToolboxDirectorySelection.SmartFastenerChangedHandler(iToolboxDirectorySelection_OnSmartFastenerChanged);
-            iToolboxDirectorySelection.SetSelectedItem(this.GenericSmartFastener.PartNumberID);
+            ToolboxFile genericFastener = this.GenericSmartFastener;
+            if (genericFastener != null)
+                iToolboxDirectorySelection.SetSelectedItem(genericFastener.PartNumberID);
 
 
         }
