@@ -289,8 +289,8 @@ namespace sldtoolboxdata
                 if (err == ErrorEnums.eOk)
                 {
                     // Steps the controller through its values until the size rule matches sSize,
-                    // compared without regard to case. Each step changes the controller only; the
-                    // size rule's CurrentValue is read as it stands, with no solve in between.
+                    // compared without regard to case. After each step the rules after the
+                    // controller are solved again, so a size that a later rule carries is found.
                     do
                     {
                         if (string.Compare(sizeRule.CurrentValue, sSize, true) == 0)
@@ -301,7 +301,8 @@ namespace sldtoolboxdata
                                 sGridValues,
                                 ref sErrorMessage);
                         }
-                    } while (this.IncrementController());
+                    } while (this.IncrementController() &&
+                        this.SolveAllRules(this.GetControllerID(), string.Empty, ref sErrorMessage) == ErrorEnums.eOk);
                     // The controller ran past its last value without a match.
                     return ErrorEnums.eSizeNotFound;
                 }
@@ -911,6 +912,17 @@ namespace sldtoolboxdata
                     return;
                 }
                 string sVal = string.Empty;
+                string sConfigName = configRule.CurrentValue;
+                // When custom config names are allowed, values are read and saved under the
+                // custom name if one is set.
+                if (iToolboxItem.AllowCustomConfigName == true)
+                {
+                    string sCustConfigName = iToolboxItem.CustomConfigNames.GetCustomConfigNameByConfigName(sConfigName);
+                    if (!string.IsNullOrEmpty(sCustConfigName))
+                    {
+                        sConfigName = sCustConfigName;
+                    }
+                }
 
                 foreach (RuleDefBase rdBase in _rules_list)
                 {
@@ -932,19 +944,6 @@ namespace sldtoolboxdata
                                 {
                                     if (rrc.HasSpecialSyntax() == false)
                                         rrc.CurrentValue = rrc.CustomPropertyDefinition.DefaultValue;
-
-                                    string sConfigName = configRule.CurrentValue;
-                                    // When custom config names are allowed, the value is read
-                                    // under the custom name if one is set, while the save below
-                                    // always uses the plain config name.
-                                    if (iToolboxItem.AllowCustomConfigName == true)
-                                    {
-                                        string sCustConfigName = iToolboxItem.CustomConfigNames.GetCustomConfigNameByConfigName(sConfigName);
-                                        if (!string.IsNullOrEmpty(sCustConfigName))
-                                        {
-                                            sConfigName = sCustConfigName;
-                                        }
-                                    }
 
                                     // A missing stored value leaves the default or the current
                                     // value in place.
@@ -974,7 +973,7 @@ namespace sldtoolboxdata
                             {
                                 iToolboxItem.Solver.ConfigCustomPropertyValues.
                                     SetConfigCustomPropertyValue(
-                                    configRule.CurrentValue,
+                                    sConfigName,
                                     rrc.Name,
                                     rrc.CurrentValue);
 

@@ -341,9 +341,9 @@ namespace sldtoolboxdata
                     }
                     else
                     {
-                        // Otherwise the lookup uses the configuration name, which may already have
-                        // been replaced by a custom name in the constructor.
-                        return iToolboxFile.PartNumbers.GetPartNumberByConfigName(iConfigElements.ConfigName);
+                        // Otherwise the lookup uses the default configuration name of rule 999,
+                        // the name part numbers are stored under, not the custom one shown.
+                        return iToolboxFile.PartNumbers.GetPartNumberByConfigName(new GridValues(iGridValues).ItemValue("999"));
                     }
                 }
                 // Null when the file or its part number table is missing.

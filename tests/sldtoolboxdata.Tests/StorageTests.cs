@@ -1,0 +1,67 @@
+using System;
+using System.Data;
+using System.IO;
+using SolidWorks.Interop.swdocumentmgr;
+using sldtoolboxdata;
+using Xunit;
+
+namespace sldtoolboxdata.Tests
+{
+    public class StorageTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "tbx-" + Guid.NewGuid().ToString("N"));
+        private readonly SwDMApplication _app = new SwDMApplication();
+
+        public StorageTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void DatasetAndCustomPropertiesWrittenIntoAPartReadBackAfterReopening()
+        {
+            string path = Path.Combine(_folder, "bolt.sldprt");
+            CustomPropertyDefinitions definitions = new CustomPropertyDefinitions();
+            definitions.AddCustomProperty(new CustomPropertyDefinition("Material", CustomPropertyType.eInput, true, false, true, false, Guid.NewGuid()));
+            TestParts.Write(path, _app, TestParts.BoltData(), definitions);
+
+            DataSet data = null;
+            CustomPropertyDefinitions readDefinitions = null;
+            using (ToolboxStorage storage = new ToolboxStorage(path))
+            {
+                storage.setDocManager(_app);
+                Assert.True(storage.HasToolboxStorage());
+                Assert.Equal(ErrorEnums.eOk, storage.ReadBothDataset(ref data, ref readDefinitions));
+            }
+            Assert.Equal(7, data.Tables["config"].Rows.Count);
+            Assert.Equal("M8", data.Tables["bolt_size"].Rows[1]["size"]);
+            Assert.Equal("Material", Assert.Single(readDefinitions.Items).Name);
+            Assert.Equal("Hex Bolt ISO 4017", TestParts.Load(path, _app).Title);
+        }
+
+        [Fact]
+        public void APartWithoutToolboxDataReportsIt()
+        {
+            string path = Path.Combine(_folder, "plain.sldprt");
+            TestParts.PartWithoutToolboxData(path);
+
+            DataSet data = null;
+            using (ToolboxStorage storage = new ToolboxStorage(path))
+            {
+                storage.setDocManager(_app);
+                Assert.False(storage.HasToolboxStorage());
+                Assert.Equal(ErrorEnums.eFailedToLoadRulesData, storage.ReadDataset(ref data));
+            }
+            Assert.Null(data);
+
+            ToolboxFile file = new ToolboxFile();
+            file.setDocManager(_app);
+            Assert.Equal(ErrorEnums.eFailedToLoadMetadata, file.Load(path));
+        }
+    }
+}
