@@ -2422,7 +2422,7 @@ namespace sldtoolboxdata
 
             if (endPos0 != -1)
             {
-                sBaseSize  = sSize.Substring(0,(endPos0-1));
+                sBaseSize  = sSize.Substring(0,endPos0).TrimEnd();
                 bReturn   = true;
               
             }
@@ -2955,6 +2955,11 @@ namespace sldtoolboxdata
             }
 
             ErrorEnums retErr = ErrorEnums.eOk;
+            // A file loaded from the index holds no document manager: it takes the root's.
+            if (iDocManagerApp == null)
+            {
+                setDocManagerFromRooot();
+            }
             using (ToolboxStorage storage = new ToolboxStorage(Filename))
             {
                 storage.setDocManager(iDocManagerApp);

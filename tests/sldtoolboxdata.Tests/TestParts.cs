@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using SolidWorks.Interop.swdocumentmgr;
 using sldtoolboxdata;
 
@@ -45,6 +46,34 @@ namespace sldtoolboxdata.Tests
         public static void PartWithoutToolboxData(string path)
         {
             SwDMApplication.CreatePart(path, "Default");
+        }
+
+        /// <summary>
+        /// A toolbox folder of two standards: ISO\Bolts\hex bolt.sldprt (the bolt),
+        /// ISO\Bolts\plain.sldprt (no toolbox data), ISO\Washers\washer.sldprt (the washer) and
+        /// DIN\Bolts\din 933.sldprt (a disabled bolt titled "Hex Bolt DIN 933" with the ISO
+        /// bolt's part number id).
+        /// </summary>
+        public static void Toolbox(string folder, SwDMApplication app)
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "ISO", "Bolts"));
+            Directory.CreateDirectory(Path.Combine(folder, "ISO", "Washers"));
+            Directory.CreateDirectory(Path.Combine(folder, "DIN", "Bolts"));
+            Bolt(Path.Combine(folder, "ISO", "Bolts", "hex bolt.sldprt"), app);
+            PartWithoutToolboxData(Path.Combine(folder, "ISO", "Bolts", "plain.sldprt"));
+            Washer(Path.Combine(folder, "ISO", "Washers", "washer.sldprt"), app);
+            DataSet din = BoltData();
+            SetProperty(din, "TBOX_Title", "Hex Bolt DIN 933");
+            SetProperty(din, "TBOX_Enabled", "No");
+            Write(Path.Combine(folder, "DIN", "Bolts", "din 933.sldprt"), app, din, null);
+        }
+
+        /// <summary>
+        /// Sets the value of a row of the properties table.
+        /// </summary>
+        public static void SetProperty(DataSet data, string name, string value)
+        {
+            data.Tables["properties"].Select("name = '" + name + "'")[0]["value"] = value;
         }
 
         /// <summary>
