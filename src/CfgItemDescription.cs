@@ -2,10 +2,19 @@ using System;
 
 namespace sldtoolboxdata
 {
+    /// <summary>
+    /// The description expression of a file or a folder, as the configuration lists it.
+    /// </summary>
     public class CfgItemDescription : ConfigurableItemBase
     {
-        public CfgItemDescription(ToolboxItemBase tib) { throw new NotImplementedException(); }
+        public CfgItemDescription(ToolboxItemBase tib)
+            : base("Description")
+        {
+        }
 
-        public override bool Test() { throw new NotImplementedException(); }
+        public override bool Test()
+        {
+            return true;
+        }
     }
 }

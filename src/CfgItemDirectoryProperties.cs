@@ -2,10 +2,19 @@ using System;
 
 namespace sldtoolboxdata
 {
+    /// <summary>
+    /// The properties page of a folder, as the configuration lists it.
+    /// </summary>
     public class CfgItemDirectoryProperties : ConfigurableItemBase
     {
-        public CfgItemDirectoryProperties(ToolboxDirectory tib) { throw new NotImplementedException(); }
+        public CfgItemDirectoryProperties(ToolboxDirectory tib)
+            : base("Properties")
+        {
+        }
 
-        public override bool Test() { throw new NotImplementedException(); }
+        public override bool Test()
+        {
+            return true;
+        }
     }
 }

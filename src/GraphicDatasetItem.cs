@@ -1,10 +1,32 @@
 using System;
+using System.Data;
 
 namespace sldtoolboxdata
 {
+    /// <summary>
+    /// One row of an icon list's data table: the text the rule shows for it and the row's enabled
+    /// column.
+    /// </summary>
     public class GraphicDatasetItem
     {
-        public string DisplayText { get { throw new NotImplementedException(); } }
-        public bool Enabled { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        private string iDisplayText;
+        private DataRow iDataRow;
+
+        public GraphicDatasetItem(string sDisplayText, DataRow dataRow)
+        {
+            iDisplayText = sDisplayText;
+            iDataRow = dataRow;
+        }
+
+        public string DisplayText
+        {
+            get { return iDisplayText; }
+        }
+
+        public bool Enabled
+        {
+            get { return (bool)iDataRow["enabled"]; }
+            set { iDataRow["enabled"] = value; }
+        }
     }
 }

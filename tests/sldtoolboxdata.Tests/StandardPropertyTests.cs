@@ -1,0 +1,110 @@
+using System;
+using System.Data;
+using System.IO;
+using SolidWorks.Interop.swdocumentmgr;
+using sldtoolboxdata;
+using Xunit;
+
+namespace sldtoolboxdata.Tests
+{
+    /// <summary>
+    /// Description expressions of a folder and of a file: saved through the library into the
+    /// files' rules 213 and 214, and seen after a fresh Initialize.
+    /// </summary>
+    public class StandardPropertyTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "tbx-" + Guid.NewGuid().ToString("N"));
+        private readonly SwDMApplication _app = new SwDMApplication();
+        private readonly string _bolts;
+
+        public StandardPropertyTests()
+        {
+            _bolts = Path.Combine(_folder, "ISO", "Bolts");
+            Directory.CreateDirectory(_bolts);
+            // the bolt with a standard (210) and the description rules (213, 214)
+            DataSet bolt = TestParts.BoltData();
+            DataTable config = bolt.Tables["config"];
+            config.Rows.Add(210, "Standard", "DISABLED", false, "", false, "", "{ISO 4017}", "", "", "", "", "");
+            config.Rows.Add(213, "User Description", "DISABLED", false, "", false, "", "", "", "", "", "", "");
+            config.Rows.Add(214, "Description Expression", "DISABLED", false, "", false, "", "", "", "", "", "", "");
+            TestParts.Write(Path.Combine(_bolts, "a.sldprt"), _app, bolt, null);
+            TestParts.Write(Path.Combine(_bolts, "b.sldprt"), _app, bolt, null);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        private ToolboxLibrary Library()
+        {
+            ToolboxLibrary lib = new ToolboxLibrary();
+            lib.setDocManager(_app);
+            Assert.Equal(ErrorEnums.eOk, lib.Initialize(_folder));
+            return lib;
+        }
+
+        private static CfgItemStandardProperties BoltsDescription(ToolboxLibrary lib)
+        {
+            ToolboxDirectory root = (ToolboxDirectory)lib.IToolboxDirectory;
+            ToolboxDirectory bolts = (ToolboxDirectory)lib.GetDirectory(root.FullPath + "ISO\\Bolts");
+            return bolts.getStandardPropertyInstance(StandardPropertyType.DESC);
+        }
+
+        private void SaveExpressions(ToolboxLibrary lib)
+        {
+            lib.IfStandardPropChanged(lib);
+            Assert.Equal(ErrorEnums.eOk, lib.Save());
+        }
+
+        // the value of the solve's "User Description" element, for size M8, length 30
+        private string SolvedDescription(ToolboxLibrary lib, string sFile)
+        {
+            IToolboxSolver solver = lib.LoadByFileName(Path.Combine(_bolts, sFile)).ISolver;
+            Assert.Equal(ErrorEnums.eOk, solver.SolveSingle("1=M8^3=30"));
+            IUiElements ui = solver.GetSolve(0).UiElements;
+            for (int i = 0; i < ui.ElementCount; i++)
+            {
+                if (ui.GetElement(i).Description == "User Description")
+                {
+                    return ui.GetElement(i).Values.GetCurrentItem().Value;
+                }
+            }
+            return null;
+        }
+
+        [Fact]
+        public void AFolderExpressionReachesEveryFileAfterAFreshInitialize()
+        {
+            ToolboxLibrary lib = Library();
+            BoltsDescription(lib).CfgUserExpression = "Hex bolt \"Standard\"";
+            SaveExpressions(lib);
+
+            ToolboxLibrary fresh = Library();
+            Assert.Equal("Hex bolt ISO 4017", SolvedDescription(fresh, "a.sldprt"));
+            Assert.Equal("Hex bolt ISO 4017", SolvedDescription(fresh, "b.sldprt"));
+            CfgItemStandardProperties desc = BoltsDescription(fresh);
+            Assert.True(desc.CfgTriStateEnabled);
+            Assert.Equal("Hex bolt \"Standard\"", desc.CfgUserExpression);
+        }
+
+        [Fact]
+        public void AFileWithItsOwnExpressionKeepsIt()
+        {
+            ToolboxLibrary lib = Library();
+            ToolboxFile a = (ToolboxFile)lib.LoadByFileName(Path.Combine(_bolts, "a.sldprt"));
+            CfgItemStandardProperties own = a.getStandardPropertyInstance(StandardPropertyType.DESC);
+            own.CfgTriStateEnabled = true;
+            own.CfgUserExpression = "Own \"Standard\" bolt";
+            SaveExpressions(lib);
+
+            ToolboxLibrary fresh = Library();
+            Assert.Equal("Own ISO 4017 bolt", SolvedDescription(fresh, "a.sldprt"));
+            Assert.Equal("", SolvedDescription(fresh, "b.sldprt"));
+            // the folder shows its files disagree
+            CfgItemStandardProperties desc = BoltsDescription(fresh);
+            Assert.Null(desc.CfgTriStateEnabled);
+            Assert.Equal("Multiple expressions defined", desc.CfgUserExpression);
+        }
+    }
+}
