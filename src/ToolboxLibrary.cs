@@ -166,6 +166,7 @@ namespace sldtoolboxdata
             {
                 // Set the part folder
                 iToolboxDirectory.RootFolderName = sPartFolder;
+                iToolboxDirectory.setDocMangerApp(pGLOBALDocManagerApp);
             }
 
             // Add as a child
@@ -1057,7 +1058,7 @@ namespace sldtoolboxdata
         public bool isToolboxCustomProperty(string sCustomPropertyName)
         {
             bool bRetVal = false;
-            if (iToolboxDirectory != null && iToolboxDirectory.CustomProperties != null && iToolboxDirectory.CustomProperties.Count > 1)
+            if (iToolboxDirectory != null && iToolboxDirectory.CustomProperties != null && iToolboxDirectory.CustomProperties.Count > 0)
             {   
                 //get the liset of all the custom properties from the toolbox directory (index) file. 
                 foreach (CustomPropertyApplication tbCustomProperty in iToolboxDirectory.CustomProperties)
@@ -1103,7 +1104,7 @@ namespace sldtoolboxdata
                 {
                     //add the possible management to the toolbox
                     CustomPropertyValue cpValue = new CustomPropertyValue(sValue, sCfgSuffix, sMaterialName, sMaterialDB, nValueID, nIndex, customPropertyDef);
-                    customPropertyDef.Values.Add(cpValue);
+                    customPropertyDef.AddCustomPropertyValue(cpValue);
                     Save();
 
                     //tell our users that our call succeeded.

@@ -84,8 +84,10 @@ namespace sldtoolboxdata.Tests
 
             Assert.Equal(ErrorEnums.eOk, library.SaveIndex());
             ToolboxLibrary reloaded = new ToolboxLibrary();
+            reloaded.setDocManager(_app);
             Assert.Equal(ErrorEnums.eOk, reloaded.InitializeWIthOutCheck(_folder));
             Assert.Equal(_tree, Describe(reloaded.IToolboxDirectory));
+            Assert.Equal(8.0, reloaded.LoadByFileName("hex bolt.sldprt").GetThreadDiameterForSize("M8"));
         }
 
         [Fact]
