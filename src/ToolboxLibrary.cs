@@ -2089,7 +2089,7 @@ namespace sldtoolboxdata
                 if (!exportFilePath.EndsWith("\\")) 
                     exportFilePath = exportFilePath + "\\";
                 string sExportPath = exportFilePath + filename;          
-                atbExcelimportExportHelper.ApiExcelExport(sExportPath);
+                retVal = atbExcelimportExportHelper.ApiExcelExport(sExportPath);
             }
             else
             {
@@ -2236,7 +2236,7 @@ namespace sldtoolboxdata
                 {
                     if (sheetsName.Count == 2)
                     {
-                        if (!sheetName.ToLower().Equals("thread data") || !sheetName.ToLower().Equals("screw clearances"))
+                        if (!sheetName.ToLower().Equals("thread data") && !sheetName.ToLower().Equals("screw clearances"))
                         {
                             string worksheetName = toolboxResource.ApiStringTranslator.TranslateString("thread data");
                             string worksheetName2 = toolboxResource.ApiStringTranslator.TranslateString("screw clearances");
@@ -2707,6 +2707,11 @@ namespace sldtoolboxdata
             catch (System.UnauthorizedAccessException)
             {
                 return false;
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // No access rules on this platform (Mono): the trial file below decides.
+                write = true;
             }
             if (write)
             {
