@@ -178,10 +178,12 @@ namespace sldtoolboxdata
         /// <summary>
         /// Items are added in this order: sizes, then thread data if present, then clearances.
         /// Clearances are added only for counterbore, countersink or straight holes that have a
-        /// hole and a clearance table that loads. Each call appends again.
+        /// hole and a clearance table that loads. Only the first call adds them.
         /// </summary>
         public void populateConfigurableItems(toolboxResouceManager toolboxResource)
         {
+            if (ConfigurableItems != null)
+                return;
             iLoadDataTables();
 
             string translatedString = toolboxResource.ApiStringTranslator.TranslateString("Sizes");

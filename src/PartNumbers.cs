@@ -119,9 +119,10 @@ namespace sldtoolboxdata
 
         /// <summary>
         /// Writes the items, with what was edited through them, into the table, then the rows of
-        /// the solve table that were edited since it was built: their part number, description
-        /// and comment (grid value 998), under the default configuration name. A row whose part
-        /// number and description were cleared loses its record.
+        /// the solve table that were edited since it was built: their part number, description,
+        /// comment (grid value 998) and custom property columns (grid value under the property's
+        /// name), under the default configuration name. A row whose part number and description
+        /// were cleared loses its record.
         /// </summary>
         public ErrorEnums SaveFromSolveTable(ToolboxSolver theSolver)
         {
@@ -147,6 +148,13 @@ namespace sldtoolboxdata
                         if (theSolver.GetColumn(ColumnType.colComment) >= 0)
                         {
                             gv.SetItemValue("998", dr[theSolver.GetColumn(ColumnType.colComment)].ToString());
+                        }
+                        foreach (RuleDefBase rd in theSolver.RulesList)
+                        {
+                            if (rd is RuleDefCustomProperty && rd.ColumnNumber >= 0)
+                            {
+                                gv.SetItemValue(rd.Name, dr[rd.ColumnNumber].ToString());
+                            }
                         }
                         if (sPartNumber == "" && sDescription == "")
                         {

@@ -107,13 +107,23 @@ namespace sldtoolboxdata.Tests
                 workbook.Worksheet("Screw Clearances").Row(4).Delete();
             });
 
-            Assert.Equal(ErrorEnums.eOk, new ToolboxLibrary().ApiImportHoleWizardItem(Counterbore, file, true, false));
+            ToolboxLibrary library = new ToolboxLibrary();
+            Assert.Equal(ErrorEnums.eOk, library.ApiImportHoleWizardItem(Counterbore, file, true, false));
 
             Assert.Equal(5.7, Number("select [HoleDia] from [TM_data_cbore] where [Size]='M5'"));
             Assert.Equal(0, Number("select [Enabled] from [TM_data_cbore] where [Size]='M6'"));
             Assert.Equal(3, Number("select count(*) from [TM_data_cbore]"));
             Assert.Equal(0, Number("select count(*) from [TM_DATA_HW_SCREWCLEARANCES] where [Size]='M6'"));
             Assert.Equal(2, Number("select count(*) from [TM_DATA_HW_SCREWCLEARANCES]"));
+
+            // The same library exports the imported value again.
+            string again = Directory.CreateDirectory(Path.Combine(_folder, "again")).FullName;
+            Assert.Equal(ErrorEnums.eOk, library.ApiExportHoleWizardItem(Counterbore, again));
+            using (XLWorkbook workbook = new XLWorkbook(Path.Combine(again, Path.GetFileName(file))))
+            {
+                Assert.Equal(new[] { "Sizes", "Thread Data", "Screw Clearances" }, workbook.Worksheets.Select(s => s.Name));
+                Assert.Equal("5.7", workbook.Worksheet("Sizes").Cell("C3").GetString());
+            }
         }
 
         [Fact]
@@ -213,13 +223,18 @@ namespace sldtoolboxdata.Tests
                 Assert.Equal("Washer 8", sheet.Cell("E7").GetString());
                 Assert.Equal(8, sheet.LastRowUsed().RowNumber());
             }
-            Edit(workbookFile, workbook => workbook.Worksheet(1).Cell("D7").Value = "W-8B");
+            Edit(workbookFile, workbook =>
+            {
+                workbook.Worksheet(1).Cell("D7").Value = "W-8B";
+                workbook.Worksheet(1).Cell("B7").Value = "zinc";
+            });
 
             // Given a folder, the import reads the workbook that the export named.
             Assert.Equal(ErrorEnums.eOk, library.ApiImportToolboxItem(_washer, _folder));
 
             file = TestParts.Load(_washer, _app);
             Assert.Equal("W-8B", file.IPartNumbers.GetPartNumberByConfigName("Washer M8").PartNumberValue);
+            Assert.Contains("Finish=zinc", file.IPartNumbers.GetPartNumberByConfigName("Washer M8").GridValues.Split('^'));
             Assert.Equal("W-6", file.IPartNumbers.GetPartNumberByConfigName("Washer M6").PartNumberValue);
             Assert.Equal(2, file.IPartNumbers.Count);
         }
