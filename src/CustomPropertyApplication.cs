@@ -125,6 +125,10 @@ namespace sldtoolboxdata
         void def_OnCustomPropertyDefinitionChanged()
         {
             iCurrentNode.UpdateCustomProperty(this.iDefinition, false);
+            // A property not applied yet keeps its values on the root until it is.
+            RootToolboxDirectory rtd = iCurrentNode.Root as RootToolboxDirectory;
+            if (rtd != null)
+                rtd.UpdateUnappliedCustomProperty(this.iDefinition);
 
             // customproperty has to always be set in the root directory or will desynch for file.
             if(iCurrentNode is ToolboxFile)

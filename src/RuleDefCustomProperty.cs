@@ -128,7 +128,9 @@ namespace sldtoolboxdata
                 // Every type other than eChoiceList falls through to the edit value.
                 if (_custom_property_definition.Type == CustomPropertyType.eChoiceList)
                 {
-                    return _prop_values[_value_index].Value;
+                    // Nothing is selected while the list has no values, or none equal to the
+                    // value last set.
+                    return _value_index < _prop_values.Count ? _prop_values[_value_index].Value : "";
                 }
                 return _edit_value;
             }

@@ -170,7 +170,8 @@ namespace sldtoolboxdata
                 }
                 else
                 {
-                    iFolder = iNewFolder = Title = di.Name;
+                    // Set directly: the Title setter would flag a rename, which Save would then try.
+                    iFolder = iNewFolder = di.Name;
                 }
                 if (bLoadChildren)
                 {
@@ -185,9 +186,11 @@ namespace sldtoolboxdata
                         {
                             foreach (DirectoryInfo d in dis)
                             {
+                                // A folder found on disk is not flagged FolderAdded: Save would
+                                // take it for a new one and create it again under a pending rename
+                                // or move instead of renaming or moving it.
                                 ToolboxDirectory tib = new ToolboxDirectory(d.FullName, this, bLoadChildren, initToolboxLibrary, docMgr);
                                 Children.Add(tib);
-                                tib.Dirty = ToolboxDirtyFlags.FolderAdded;
                             }
                         }
                         if (fi != null)
@@ -218,8 +221,7 @@ namespace sldtoolboxdata
                                     Children.Add(tbf);
                                 }
                             }
-                            // Dirty is set to FileAdded, which may replace the FolderAdded flag
-                            // the parent assigns in its own loop.
+                            // FileAdded marks the new tree dirty, so that its index is saved.
                             Dirty = ToolboxDirtyFlags.FileAdded;
                         }
                     }
@@ -380,7 +382,7 @@ namespace sldtoolboxdata
                 // valid vault is present, the method returns eOk without doing anything.
                 ToolboxLibrary.PDMUtils = PDMWEInit.InitToPDMWE("", ref ee);
             }
-            if (ToolboxLibrary.PDMUtils.IsValid() == false)
+            if (ToolboxLibrary.PDMUtils == null || ToolboxLibrary.PDMUtils.IsValid() == false)
             {
                 return ErrorEnums.eOk;
             }
@@ -1620,7 +1622,8 @@ namespace sldtoolboxdata
         }
         
         /// <summary>
-        /// Recursively checks in the child files.
+        /// Recursively resets the child files' paths to their folders and, under the vault, checks
+        /// them in.
         /// </summary>
         /// <param name="tibItem"></param>
         private void iCheckInChildren(ToolboxItemBase tibItem)
@@ -1636,9 +1639,12 @@ namespace sldtoolboxdata
                     else if (tibTmp is ToolboxFile)
                     {
                         ToolboxFile tbf = tibTmp as ToolboxFile;
-                        tbf.ResetPath();
+                        // A file still to be moved or copied keeps the path it comes from.
+                        if ((tbf.Dirty & (ToolboxDirtyFlags.FileMoved | ToolboxDirtyFlags.FileCopied)) == ToolboxDirtyFlags.None)
+                            tbf.ResetPath();
                         ErrorEnums ee = ErrorEnums.eOk; 
-                        ToolboxLibrary.PDMUtils.CheckInFile(tbf.Filename, true, 0, false, null, ref ee);
+                        if (ToolboxLibrary.PDMUtils != null && ToolboxLibrary.PDMUtils.IsValid())
+                            ToolboxLibrary.PDMUtils.CheckInFile(tbf.Filename, true, 0, false, null, ref ee);
                         
                     }
                 }
@@ -1731,14 +1737,14 @@ namespace sldtoolboxdata
                         // always ends with a backslash, so for example "C:\lib\ansi inch\" +
                         // "bolts" gives "C:\lib\ansi inch\bolts".
                         ToolboxLibrary.PDMUtils.RenameFolder(tdParent.FullPath + iFolder, iNewFolder);
-                        // Under the vault, every file below the renamed folder gets its path reset
-                        // and is checked in, so the files are recorded under the new folder path.
-                        iCheckInChildren(this);
                     }
                     else
                     {
                         System.IO.Directory.Move(tdParent.FullPath + iFolder, tdParent.FullPath + iNewFolder);
                     }
+                    // Every file below the renamed folder gets its path reset (and under the vault
+                    // is checked in), so the files are recorded under the new folder path.
+                    iCheckInChildren(this);
                     // iFolder is updated only after the move or rename succeeds, because the
                     // rename's source path above is built from the old iFolder.
                     iFolder = iNewFolder;
@@ -1764,13 +1770,13 @@ namespace sldtoolboxdata
                         // cleared after a successful move so that a later save does not repeat the
                         // move.
                         ToolboxLibrary.PDMUtils.MoveFolder(OrigFullPath, tdParent.FullPath);
-                        iCheckInChildren(this);
                     }
                     else
                     {
                         System.IO.DirectoryInfo diOrig = new System.IO.DirectoryInfo(OrigFullPath);
                         diOrig.MoveTo(tdParent.FullPath + iNewFolder);
                     }
+                    iCheckInChildren(this);
                     OrigFullPath = string.Empty;
 
                 }

@@ -489,7 +489,7 @@ namespace sldtoolboxdata
                     }
                     if (iEnd < 0)
                     {
-                        iEnd = sFilename.Length - 1;
+                        iEnd = sFilename.Length;
                     }
                     sNewName = sFilename.Substring(0, iEnd);
 
@@ -3684,9 +3684,8 @@ namespace sldtoolboxdata
                 }
                 using (Stream file = new FileStream(Filename,FileMode.Open,FileAccess.Read,FileShare.None ))
                 {
-                    FileStream fs = file as FileStream;
-                    fs.Lock(0, fs.Length);
-                    fs.Unlock(0, fs.Length);
+                    // The exclusive open is the probe: a byte-range lock on this read-only handle
+                    // adds nothing, and Mono refuses one, which reported every file as locked.
                 }
                 
             }

@@ -1328,6 +1328,7 @@ namespace sldtoolboxdata
                         return retVal;
                     }
                     ToolboxFile toolboxRetFile = new ToolboxFile();
+                    toolboxRetFile.setDocManager(pGLOBALDocManagerApp);
                     //see if this is our standard file.
                     if (ErrorEnums.eOk != toolboxRetFile.Load(sSourceFilePath))
                     {
@@ -1380,8 +1381,8 @@ namespace sldtoolboxdata
                 }
 
                 RootToolboxDirectory tbRootDirectory = toolboxFileItem.Root as RootToolboxDirectory;
-                //remove the toolbox item.
-                if ((toolboxFileItem.Dirty & ToolboxDirtyFlags.FileCopied) != ToolboxDirtyFlags.FileCopied || (toolboxFileItem.Parent.Dirty & ToolboxDirtyFlags.FileAdded) != ToolboxDirtyFlags.FileAdded)
+                //remove the toolbox item. A copy not saved yet is not on disk: its path is still its source's.
+                if ((toolboxFileItem.Dirty & ToolboxDirtyFlags.FileCopied) != ToolboxDirtyFlags.FileCopied)
                 {
                     tbRootDirectory.AddDeletedToolboxItem(toolboxFileItem);
                 }

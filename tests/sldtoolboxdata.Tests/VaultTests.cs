@@ -195,6 +195,7 @@ namespace sldtoolboxdata.Tests
             Assert.True(File.Exists(Path.Combine(folder, "ToolboxFiles.index")));
             Assert.Equal(ErrorEnums.eOk, library.EpdmCheckOutIndexFile());
             Assert.Equal(ErrorEnums.eOk, library.Save());
+            Assert.Equal(ErrorEnums.eOk, ((ToolboxDirectory)library.IToolboxDirectory).GetLatestFiles());
         }
     }
 }
