@@ -92,5 +92,16 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(0.0, bolt.GetThreadDiameterForSize("M12"));
             Assert.Equal(0.0, library.LoadByFileName("washer.sldprt").GetThreadDiameterForSize("M8"));
         }
+
+        [Fact]
+        public void TheBaseDesignationComesFromRule1000OfTheSolvedSize()
+        {
+            ToolboxLibrary library = Initialize();
+            IToolboxFile bolt = library.LoadByFileName("hex bolt.sldprt");
+            Assert.Equal(ErrorEnums.eOk, bolt.ISolver.SolveForSize("M8x1.25"));
+            Assert.True(bolt.GetBaseDesignation(out string baseDesignation));
+            Assert.Equal("ISO 4017 - M8x1.25", baseDesignation);
+            Assert.False(library.LoadByFileName("washer.sldprt").GetBaseDesignation(out baseDesignation));
+        }
     }
 }

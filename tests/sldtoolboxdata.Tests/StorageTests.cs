@@ -38,7 +38,7 @@ namespace sldtoolboxdata.Tests
                 Assert.True(storage.HasToolboxStorage());
                 Assert.Equal(ErrorEnums.eOk, storage.ReadBothDataset(ref data, ref readDefinitions));
             }
-            Assert.Equal(7, data.Tables["config"].Rows.Count);
+            Assert.Equal(8, data.Tables["config"].Rows.Count);
             Assert.Equal("M8", data.Tables["bolt_size"].Rows[1]["size"]);
             Assert.Equal("Material", Assert.Single(readDefinitions.Items).Name);
             Assert.Equal("Hex Bolt ISO 4017", TestParts.Load(path, _app).Title);

@@ -13,7 +13,8 @@ namespace sldtoolboxdata.Tests
     /// data.
     /// Bolt rules: 1 Size (the controller, base size 502), 2 Thread Size (501, the full size, e.g.
     /// "M8x1.25"), 3 Length (24), 4 Thread Diameter (601), 998 Comment, 999 Configuration Name
-    /// ("M8x1.25x30"), 1001 Designation ("ISO 4017 - M8x1.25x30").
+    /// ("M8x1.25x30"), 1000 Base Designation ("ISO 4017 - M8x1.25"), 1001 Designation
+    /// ("ISO 4017 - M8x1.25x30").
     /// Washer rules: 1 Size (the controller, 501), 2 Inside Diameter (601), 3 Outside Diameter
     /// (602), 998 Comment, 999 Configuration Name ("Washer M8").
     /// </summary>
@@ -119,6 +120,7 @@ namespace sldtoolboxdata.Tests
             AddRule(config, 3, "Length", "NUMERIC_COMBO", false, "Length@Boss-Extrude1", "bolt_length", "{[length]}", "[size=<1>]", "cdbl(length)", "24");
             AddRule(config, 4, "Thread Diameter", "HIDDEN", false, "D1@Sketch1", "bolt_data_thrd", "{[thd_dia]}", "[size=<1>]", "", "601");
             AddCommentAndConfigName(config, "{<Grid2>x<Grid3>}");
+            AddRule(config, 1000, "Base Designation", "HIDDEN", false, "", "", "{ISO 4017 - <Grid2>}", "", "", "");
             AddRule(config, 1001, "Designation", "DISABLED", false, "", "", "{ISO 4017 - <Grid2>x<Grid3>}", "", "", "");
 
             DataTable sizes = AddTable(ds, "bolt_size", "size");
