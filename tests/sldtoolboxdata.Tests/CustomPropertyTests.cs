@@ -31,10 +31,7 @@ namespace sldtoolboxdata.Tests
 
         private ToolboxLibrary Initialize()
         {
-            ToolboxLibrary library = new ToolboxLibrary();
-            library.setDocManager(_app);
-            Assert.Equal(ErrorEnums.eOk, library.Initialize(_folder));
-            return library;
+            return TestParts.Initialize(_folder, _app);
         }
 
         private static void Apply(ToolboxItemBase item, string name)

@@ -23,10 +23,7 @@ namespace sldtoolboxdata.Tests
 
         private ToolboxLibrary Initialize()
         {
-            ToolboxLibrary library = new ToolboxLibrary();
-            library.setDocManager(_app);
-            Assert.Equal(ErrorEnums.eOk, library.Initialize(_folder));
-            return library;
+            return TestParts.Initialize(_folder, _app);
         }
 
         private static string Title(IToolboxFile file)

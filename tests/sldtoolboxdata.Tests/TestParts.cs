@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using SolidWorks.Interop.swdocumentmgr;
 using sldtoolboxdata;
+using Xunit;
 
 namespace sldtoolboxdata.Tests
 {
@@ -94,6 +95,17 @@ namespace sldtoolboxdata.Tests
                     Check(storage.WriteCustomProperties(ref customProperties), storage);
                 }
             }
+        }
+
+        /// <summary>
+        /// A library initialized on the folder with the application handed in, as a caller does.
+        /// </summary>
+        public static ToolboxLibrary Initialize(string folder, SwDMApplication app)
+        {
+            ToolboxLibrary library = new ToolboxLibrary();
+            library.setDocManager(app);
+            Assert.Equal(ErrorEnums.eOk, library.Initialize(folder));
+            return library;
         }
 
         /// <summary>
