@@ -597,6 +597,7 @@ namespace sldtoolboxdata
                 bool hasdataSet = false;
                 using (ToolboxStorage storage = new ToolboxStorage(Filename))
                 {
+                    storage.setDocManager(iDocManagerApp);
                     hasdataSet = storage.HasToolboxStorage();
 
                     if (!hasdataSet)
@@ -4373,6 +4374,7 @@ namespace sldtoolboxdata
             ErrorEnums retErr = ErrorEnums.eOk;
             using (ToolboxStorage storage = new ToolboxStorage(Filename))
             {
+                storage.setDocManager(iDocManagerApp);
                 retErr = storage.ReadDataset(ref iDataSet);
                 if (iDataSet != null)
                 {

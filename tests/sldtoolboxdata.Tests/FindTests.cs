@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using SolidWorks.Interop.swdocumentmgr;
 using sldtoolboxdata;
@@ -75,6 +76,24 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(ErrorEnums.eOk, file.Solver.SolveAllConfigs(null, null));
             Assert.Equal(9, file.CustomConfigNames.DefaultConfigNameList.Count);
             Assert.Contains("M6x1x20", file.CustomConfigNames.DefaultConfigNameList);
+        }
+
+        [Fact]
+        public void HasDocMgrDatasetAndRefreshDataSetReadThePartWithTheLibrarysDocumentManager()
+        {
+            ToolboxLibrary library = Initialize();
+            library.LoadByPartNumberIDSafe("TEST_WASHER_PN", out IToolboxFile washer);
+            Assert.True(washer.HasDocMgrDataset);
+
+            DataSet data = TestParts.WasherData();
+            TestParts.SetProperty(data, "TBOX_Title", "Plain Washer ISO 7090");
+            TestParts.Write(washer.Filename, _app, data, null);
+            ToolboxFile file = (ToolboxFile)washer;
+            Assert.Equal(ErrorEnums.eOk, file.RefreshDataSet());
+            Assert.Equal("Plain Washer ISO 7090", file.ItemDataSet.Tables["properties"].Select("name = 'TBOX_Title'")[0]["value"]);
+
+            TestParts.PartWithoutToolboxData(washer.Filename);
+            Assert.False(washer.HasDocMgrDataset);
         }
 
         [Fact]
