@@ -755,11 +755,11 @@ namespace sldtoolboxdata
                 if (this._values == null)
                     this._values = new ObservableCollection<CustomPropertyValue>();
 
-                // An empty list gets five rows, each holding the given value, all flagged Default,
+                // An empty list gets one row holding the given value, flagged Default,
                 // with ValueID 1 and index -1. Setting "" on a non-empty list discards every row.
                 if (this._values.Count == 0)
                 {
-                    for (int i = 0; i < 5; i++)
+                    for (int i = 0; i < 1; i++)
                     {
                         CustomPropertyValue val = new CustomPropertyValue(value, String.Empty, String.Empty, String.Empty, 1, -1, this);
                         val.Dirty = true;

@@ -133,6 +133,32 @@ namespace sldtoolboxdata.Tests
         }
 
         [Fact]
+        public void ADefaultGivenToAPropertyWithoutValuesIsStoredAsOneValue()
+        {
+            ToolboxLibrary library = Initialize();
+            library.AddCustomProperty("Finish", CustomPropertyType.eInput, true, false, true, false);
+            ToolboxItemBase bolts = (ToolboxItemBase)library.GetDirectory(_folder + "\\ISO\\Bolts");
+            Apply(bolts, "Finish");
+            foreach (CustomPropertyApplication application in bolts.CustomProperties)
+            {
+                application.DefaultValue = "Zinc";
+            }
+            Assert.Equal(ErrorEnums.eOk, library.Save());
+
+            library = Initialize();
+            Assert.Equal(new[] { "Finish: Zinc", "Finish=Zinc" }, Solve(library, "hex bolt.sldprt", "M8x1.25x30"));
+            List<string> stored = new List<string>();
+            foreach (CustomPropertyApplication application in ((ToolboxItemBase)library.LoadByFileName(_bolt)).CustomProperties)
+            {
+                foreach (CustomPropertyValue value in application.Values)
+                {
+                    stored.Add(application.Name + "=" + value.Value);
+                }
+            }
+            Assert.Equal(new[] { "Finish=Zinc" }, stored);
+        }
+
+        [Fact]
         public void AChoiceListWithoutValuesLeavesTheSolveWorking()
         {
             ToolboxLibrary library = Initialize();
