@@ -40,35 +40,20 @@ namespace sldtoolboxdata
         ApplySpecialLength = 0x40000,
 
         /// <summary>
-        /// EnabledDesc is 0x30010. That is ChildDirty | IsToolboxPart | Enabled, so
-        /// HasFlag(EnabledDesc) is also true for any value that holds those three bits.
+        /// The six composites below hold ChildDirty | IsToolboxPart, the single-bit members they
+        /// mark (Enabled, Color, PartNumberID), and one bit of their own from 0x80000 up, so that
+        /// none of them contains another and setting one runs only its own update.
         /// </summary>
-        EnabledDesc = 0x10000 + 0x20000 + 0x10,
-        /// <summary>
-        /// EnabledPartNum is 0x30020. Its low bits equal the Color bit, so a value marked for Color
-        /// together with ChildDirty and IsToolboxPart tests as EnabledPartNum.
-        /// </summary>
-        EnabledPartNum = 0x10000 + 0x20000 + 0x20,
-        /// <summary>
-        /// EnabledComment is 0x30030, which equals EnabledDesc | EnabledPartNum. Combining those
-        /// two therefore produces EnabledComment.
-        /// </summary>
-        EnabledComment = 0x10000 + 0x20000 + 0x30,
+        EnabledDesc = 0x10000 + 0x20000 + 0x10 + 0x80000,
+        EnabledPartNum = 0x10000 + 0x20000 + 0x20 + 0x100000,
+        EnabledComment = 0x10000 + 0x20000 + 0x30 + 0x200000,
 
         /// <summary>
-        /// DescExpression is 0x30040. Its low bits equal PartNumberID.
+        /// Each expression holds PartNumberID, so the file's dataset is written with it.
         /// </summary>
-        DescExpression = 0x10000 + 0x20000 + 0x40,
-        /// <summary>
-        /// PartNumExpression is 0x30050, which is PartNumberID | Enabled plus the two high bits. It
-        /// overlaps both EnabledDesc and DescExpression.
-        /// </summary>
-        PartNumExpression = 0x10000 + 0x20000 + 0x50,
-        /// <summary>
-        /// CommentExpression is 0x30060, which is PartNumberID | Color plus the two high bits. It
-        /// overlaps EnabledPartNum and DescExpression.
-        /// </summary>
-        CommentExpression = 0x10000 + 0x20000 + 0x60,
+        DescExpression = 0x10000 + 0x20000 + 0x40 + 0x400000,
+        PartNumExpression = 0x10000 + 0x20000 + 0x50 + 0x800000,
+        CommentExpression = 0x10000 + 0x20000 + 0x60 + 0x1000000,
         /// <summary>
         /// DataMode is 0x50000, which is ChildDirty | ApplySpecialLength. It does not include
         /// IsToolboxPart.

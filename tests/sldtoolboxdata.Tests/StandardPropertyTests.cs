@@ -8,8 +8,8 @@ using Xunit;
 namespace sldtoolboxdata.Tests
 {
     /// <summary>
-    /// Description expressions of a folder and of a file: saved through the library into the
-    /// files' rules 213 and 214, and seen after a fresh Initialize.
+    /// Standard property expressions of a folder and of a file: saved through the library into the
+    /// files' rules 213 to 218, and seen after a fresh Initialize.
     /// </summary>
     public class StandardPropertyTests : IDisposable
     {
@@ -21,12 +21,22 @@ namespace sldtoolboxdata.Tests
         {
             _bolts = Path.Combine(_folder, "ISO", "Bolts");
             Directory.CreateDirectory(_bolts);
-            // the bolt with a standard (210) and the description rules (213, 214)
+            WriteBolts("", "");
+        }
+
+        // a.sldprt and b.sldprt: the bolt with a standard (210) and the description (213, 214),
+        // part number (215, 216) and comment (217, 218) rules, with the given description and comment
+        private void WriteBolts(string description, string comment)
+        {
             DataSet bolt = TestParts.BoltData();
             DataTable config = bolt.Tables["config"];
             config.Rows.Add(210, "Standard", "DISABLED", false, "", false, "", "{ISO 4017}", "", "", "", "", "");
-            config.Rows.Add(213, "User Description", "DISABLED", false, "", false, "", "", "", "", "", "", "");
+            config.Rows.Add(213, "User Description", "DISABLED", false, "", false, "", description, "", "", "", "", "");
             config.Rows.Add(214, "Description Expression", "DISABLED", false, "", false, "", "", "", "", "", "", "");
+            config.Rows.Add(215, "User Part Number", "DISABLED", false, "", false, "", "", "", "", "", "", "");
+            config.Rows.Add(216, "Part Number Expression", "DISABLED", false, "", false, "", "", "", "", "", "", "");
+            config.Rows.Add(217, "User Comment", "DISABLED", false, "", false, "", comment, "", "", "", "", "");
+            config.Rows.Add(218, "Comment Expression", "DISABLED", false, "", false, "", "", "", "", "", "", "");
             TestParts.Write(Path.Combine(_bolts, "a.sldprt"), _app, bolt, null);
             TestParts.Write(Path.Combine(_bolts, "b.sldprt"), _app, bolt, null);
         }
@@ -44,11 +54,11 @@ namespace sldtoolboxdata.Tests
             return lib;
         }
 
-        private static CfgItemStandardProperties BoltsDescription(ToolboxLibrary lib)
+        private static CfgItemStandardProperties BoltsDescription(ToolboxLibrary lib, StandardPropertyType type = StandardPropertyType.DESC)
         {
             ToolboxDirectory root = (ToolboxDirectory)lib.IToolboxDirectory;
             ToolboxDirectory bolts = (ToolboxDirectory)lib.GetDirectory(root.FullPath + "ISO\\Bolts");
-            return bolts.getStandardPropertyInstance(StandardPropertyType.DESC);
+            return bolts.getStandardPropertyInstance(type);
         }
 
         private void SaveExpressions(ToolboxLibrary lib)
@@ -57,15 +67,15 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(ErrorEnums.eOk, lib.Save());
         }
 
-        // the value of the solve's "User Description" element, for size M8, length 30
-        private string SolvedDescription(ToolboxLibrary lib, string sFile)
+        // the value of the solve's "User Description" (or other) element, for size M8, length 30
+        private string SolvedDescription(ToolboxLibrary lib, string sFile, string element = "User Description")
         {
             IToolboxSolver solver = lib.LoadByFileName(Path.Combine(_bolts, sFile)).ISolver;
             Assert.Equal(ErrorEnums.eOk, solver.SolveSingle("1=M8^3=30"));
             IUiElements ui = solver.GetSolve(0).UiElements;
             for (int i = 0; i < ui.ElementCount; i++)
             {
-                if (ui.GetElement(i).Description == "User Description")
+                if (ui.GetElement(i).Description == element)
                 {
                     return ui.GetElement(i).Values.GetCurrentItem().Value;
                 }
@@ -105,6 +115,26 @@ namespace sldtoolboxdata.Tests
             CfgItemStandardProperties desc = BoltsDescription(fresh);
             Assert.Null(desc.CfgTriStateEnabled);
             Assert.Equal("Multiple expressions defined", desc.CfgUserExpression);
+        }
+
+        [Fact]
+        public void AFolderExpressionOfOneStandardPropertyLeavesTheOthers()
+        {
+            WriteBolts("{Hex bolt}", "{Zinc plated}");
+            ToolboxLibrary lib = Library();
+            BoltsDescription(lib, StandardPropertyType.PARTNUM).CfgUserExpression = "PN \"Standard\"";
+            SaveExpressions(lib);
+            lib = Library();
+            Assert.Equal("PN ISO 4017", SolvedDescription(lib, "a.sldprt", "User Part Number"));
+            Assert.Equal("Hex bolt", SolvedDescription(lib, "a.sldprt"));
+            Assert.Equal("Zinc plated", SolvedDescription(lib, "a.sldprt", "User Comment"));
+            Assert.NotEqual(true, BoltsDescription(lib).CfgTriStateEnabled);
+
+            BoltsDescription(lib, StandardPropertyType.COMMENT).CfgUserExpression = "Note \"Standard\"";
+            SaveExpressions(lib);
+            lib = Library();
+            Assert.Equal("Note ISO 4017", SolvedDescription(lib, "b.sldprt", "User Comment"));
+            Assert.Equal("Hex bolt", SolvedDescription(lib, "b.sldprt"));
         }
     }
 }
