@@ -160,22 +160,24 @@ namespace sldtoolboxdata
             lsDefaultConfigNames.Clear();
             lsDefaultDesignations.Clear();
 
+            // The shown configuration name column is named custom_cfg_name; the key column, which
+            // keeps the default name, takes the name that readers of rule 999's column look for.
             iSolveTable = new DataTable("SolveTable");
+            RuleDefBase rdConfigName = GetRuleDef(999);
             foreach (RuleDefBase rd in iRulesList)
             {
                 if (rd.ColumnNumber >= 0)
                 {
-                    iSolveTable.Columns.Add(rd.ColumnName).Caption = rd.Name;
+                    iSolveTable.Columns.Add(rd == rdConfigName ? "custom_cfg_name" : rd.ColumnName).Caption = rd.Name;
                 }
             }
             iSolveTable.Columns.Add("Part Number");
             iSolveTable.Columns.Add("Description");
-            RuleDefBase rdConfigName = GetRuleDef(999);
             if (rdConfigName == null || rdConfigName.ColumnNumber < 0)
             {
-                iSolveTable.Columns.Add(rdConfigName == null ? "ConfigurationName" : rdConfigName.ColumnName).Caption = "Configuration Name";
+                iSolveTable.Columns.Add("custom_cfg_name").Caption = "Configuration Name";
             }
-            iSolveTable.Columns.Add("hidden_key");
+            iSolveTable.Columns.Add(rdConfigName == null ? "ConfigurationName" : rdConfigName.ColumnName).Caption = "hidden_key";
             iSolveTable.Columns.Add("hidden_gridvalues");
             iSolveTable.Columns.Add("hidden_RowNo", typeof(int));
 

@@ -83,17 +83,33 @@ namespace sldtoolboxdata.Tests
             Assert.Null(file.IPartNumbers.GetPartNumberByConfigName("M10x1.5x40"));
         }
 
-        [Fact]
-        public void PurgeDropsThePartNumbersOfConfigurationsThatNoLongerExist()
+        // rule 999 without a column of its own (HIDDEN) and with one (DISABLED)
+        [Theory]
+        [InlineData("HIDDEN")]
+        [InlineData("DISABLED")]
+        public void PurgeDropsThePartNumbersOfConfigurationsThatNoLongerExist(string configNameType)
         {
+            DataSet bolt = TestParts.BoltData();
+            bolt.Tables["config"].Select("Grid_Item_Number = 999")[0]["Grid_Item_Type"] = configNameType;
+            TestParts.Write(_path, _app, bolt, null);
             ToolboxFile file = Reload();
+            file.IPartNumbers.Add("B-620", "", "M6x1x20", "");
             file.IPartNumbers.Add("B-830", "", "M8x1.25x30", "");
             file.IPartNumbers.Add("B-1260", "", "M12x1.75x60", "");
-            file.PurgeToolboxData(null, false);
+            // a configuration with a custom name keeps its part number
+            file.AllowCustomConfigName = true;
+            DataTable table = file.Solver.getSolveTable();
+            table.Rows[int.Parse(file.getFirstConfigNameRow("M8x1.25x30")) - 1][file.Solver.GetColumn(ColumnType.colConfigName)] = "Bolt-8-30";
+            file.CustomConfigNames.Dirty = true;
+            Assert.Equal(ErrorEnums.eOk, file.Save());
+            Reload().PurgeToolboxData(null, false);
 
             file = Reload();
-            Assert.Equal(1, file.IPartNumbers.Count);
-            Assert.Equal("B-830", file.IPartNumbers.GetItem(0).PartNumberValue);
+            Assert.Equal(2, file.IPartNumbers.Count);
+            Assert.Equal("B-620", file.IPartNumbers.GetPartNumberByConfigName("M6x1x20").PartNumberValue);
+            Assert.Equal("B-830", file.IPartNumbers.GetPartNumberByConfigName("M8x1.25x30").PartNumberValue);
+            Assert.Equal(ErrorEnums.eOk, file.ISolver.SolveForGivenConfig("Bolt-8-30"));
+            Assert.Equal("Bolt-8-30", file.ISolver.GetSolve(0).ConfigElements.ConfigName);
         }
 
         [Fact]
