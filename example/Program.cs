@@ -9,7 +9,8 @@ namespace example
     /// <summary>
     /// Builds a small toolbox folder (ISO\Bolts\hex bolt.sldprt) in a temp folder, initializes a
     /// library on it with the stand-in document manager, prints the tree, finds the bolt by its
-    /// part number id, prints its title and configuration names, and solves it for one size.
+    /// part number id, prints its title, its configuration names and whether its part holds
+    /// toolbox data, and solves it for one size.
     /// </summary>
     public static class Program
     {
@@ -42,6 +43,7 @@ namespace example
                 ToolboxFile toolboxFile = (ToolboxFile)file;
                 Check(toolboxFile.Solver.SolveAllConfigs(null, null), "solve all configurations");
                 Console.WriteLine("EXAMPLE_HEXBOLT_PN: " + title + ", configurations: " + string.Join(", ", toolboxFile.CustomConfigNames.DefaultConfigNameList));
+                Console.WriteLine("Toolbox data in the part: " + file.HasDocMgrDataset);
 
                 Check(file.ISolver.SolveForSize("M8"), "solve for M8");
                 Console.WriteLine("Solved for M8: " + file.ISolver.GetSolve(0).ConfigElements.ConfigName);
