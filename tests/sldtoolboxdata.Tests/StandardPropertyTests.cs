@@ -54,7 +54,7 @@ namespace sldtoolboxdata.Tests
             return lib;
         }
 
-        private static CfgItemStandardProperties BoltsDescription(ToolboxLibrary lib, StandardPropertyType type = StandardPropertyType.DESC)
+        private static CfgItemStandardProperties BoltsStandardProperty(ToolboxLibrary lib, StandardPropertyType type)
         {
             ToolboxDirectory root = (ToolboxDirectory)lib.IToolboxDirectory;
             ToolboxDirectory bolts = (ToolboxDirectory)lib.GetDirectory(root.FullPath + "ISO\\Bolts");
@@ -87,13 +87,13 @@ namespace sldtoolboxdata.Tests
         public void AFolderExpressionReachesEveryFileAfterAFreshInitialize()
         {
             ToolboxLibrary lib = Library();
-            BoltsDescription(lib).CfgUserExpression = "Hex bolt \"Standard\"";
+            BoltsStandardProperty(lib, StandardPropertyType.DESC).CfgUserExpression = "Hex bolt \"Standard\"";
             SaveExpressions(lib);
 
             ToolboxLibrary fresh = Library();
             Assert.Equal("Hex bolt ISO 4017", SolvedDescription(fresh, "a.sldprt"));
             Assert.Equal("Hex bolt ISO 4017", SolvedDescription(fresh, "b.sldprt"));
-            CfgItemStandardProperties desc = BoltsDescription(fresh);
+            CfgItemStandardProperties desc = BoltsStandardProperty(fresh, StandardPropertyType.DESC);
             Assert.True(desc.CfgTriStateEnabled);
             Assert.Equal("Hex bolt \"Standard\"", desc.CfgUserExpression);
         }
@@ -112,7 +112,7 @@ namespace sldtoolboxdata.Tests
             Assert.Equal("Own ISO 4017 bolt", SolvedDescription(fresh, "a.sldprt"));
             Assert.Equal("", SolvedDescription(fresh, "b.sldprt"));
             // the folder shows its files disagree
-            CfgItemStandardProperties desc = BoltsDescription(fresh);
+            CfgItemStandardProperties desc = BoltsStandardProperty(fresh, StandardPropertyType.DESC);
             Assert.Null(desc.CfgTriStateEnabled);
             Assert.Equal("Multiple expressions defined", desc.CfgUserExpression);
         }
@@ -122,15 +122,15 @@ namespace sldtoolboxdata.Tests
         {
             WriteBolts("{Hex bolt}", "{Zinc plated}");
             ToolboxLibrary lib = Library();
-            BoltsDescription(lib, StandardPropertyType.PARTNUM).CfgUserExpression = "PN \"Standard\"";
+            BoltsStandardProperty(lib, StandardPropertyType.PARTNUM).CfgUserExpression = "PN \"Standard\"";
             SaveExpressions(lib);
             lib = Library();
             Assert.Equal("PN ISO 4017", SolvedDescription(lib, "a.sldprt", "User Part Number"));
             Assert.Equal("Hex bolt", SolvedDescription(lib, "a.sldprt"));
             Assert.Equal("Zinc plated", SolvedDescription(lib, "a.sldprt", "User Comment"));
-            Assert.NotEqual(true, BoltsDescription(lib).CfgTriStateEnabled);
+            Assert.NotEqual(true, BoltsStandardProperty(lib, StandardPropertyType.DESC).CfgTriStateEnabled);
 
-            BoltsDescription(lib, StandardPropertyType.COMMENT).CfgUserExpression = "Note \"Standard\"";
+            BoltsStandardProperty(lib, StandardPropertyType.COMMENT).CfgUserExpression = "Note \"Standard\"";
             SaveExpressions(lib);
             lib = Library();
             Assert.Equal("Note ISO 4017", SolvedDescription(lib, "b.sldprt", "User Comment"));
