@@ -89,6 +89,10 @@ namespace sldtoolboxdata
             // one has been injected through setDocManager or setDocManagerFromRooot, it is reused.
             if (iDocManagerApp == null)
             {
+                setDocManagerFromRooot();
+            }
+            if (iDocManagerApp == null)
+            {
                 iDocManagerApp = new SwDMClassFactory().GetApplication(SwVersion.SwDocumentManagerLicenseKey());
             }
             if (iDocManagerApp != null)
@@ -595,6 +599,10 @@ namespace sldtoolboxdata
             get
             {
                 bool hasdataSet = false;
+                if (iDocManagerApp == null)
+                {
+                    setDocManagerFromRooot();
+                }
                 using (ToolboxStorage storage = new ToolboxStorage(Filename))
                 {
                     storage.setDocManager(iDocManagerApp);
@@ -4372,6 +4380,10 @@ namespace sldtoolboxdata
         public ErrorEnums RefreshDataSet()
         {
             ErrorEnums retErr = ErrorEnums.eOk;
+            if (iDocManagerApp == null)
+            {
+                setDocManagerFromRooot();
+            }
             using (ToolboxStorage storage = new ToolboxStorage(Filename))
             {
                 storage.setDocManager(iDocManagerApp);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using SolidWorks.Interop.swdocumentmgr;
@@ -81,10 +82,16 @@ namespace sldtoolboxdata.Tests
         [Fact]
         public void HasDocMgrDatasetAndRefreshDataSetReadThePartWithTheLibrarysDocumentManager()
         {
+            TestParts.Write(Path.Combine(_folder, "ISO", "Bolts", "hex bolt.sldprt"), _app, TestParts.BoltData(), null, "Default", "Assembly Jig");
+            Initialize();
+            // Each call below is the first on its file, which this library took from the saved index.
             ToolboxLibrary library = Initialize();
-            library.LoadByPartNumberIDSafe("TEST_WASHER_PN", out IToolboxFile washer);
-            Assert.True(washer.HasDocMgrDataset);
+            library.LoadByPartNumberIDAndFilename("TEST_HEXBOLT_PN", "din 933.sldprt", out IToolboxFile din);
+            Assert.True(din.HasDocMgrDataset);
+            TestParts.PartWithoutToolboxData(din.Filename);
+            Assert.False(din.HasDocMgrDataset);
 
+            library.LoadByPartNumberIDSafe("TEST_WASHER_PN", out IToolboxFile washer);
             DataSet data = TestParts.WasherData();
             TestParts.SetProperty(data, "TBOX_Title", "Plain Washer ISO 7090");
             TestParts.Write(washer.Filename, _app, data, null);
@@ -92,8 +99,10 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(ErrorEnums.eOk, file.RefreshDataSet());
             Assert.Equal("Plain Washer ISO 7090", file.ItemDataSet.Tables["properties"].Select("name = 'TBOX_Title'")[0]["value"]);
 
-            TestParts.PartWithoutToolboxData(washer.Filename);
-            Assert.False(washer.HasDocMgrDataset);
+            library.LoadByPartNumberIDAndFilename("TEST_HEXBOLT_PN", "hex bolt.sldprt", out IToolboxFile bolt);
+            List<string> userConfigs = new List<string>();
+            Assert.True(((ToolboxFile)bolt).GetConfigInfo(true, null, false, userConfigs));
+            Assert.Equal(new[] { "Assembly Jig" }, userConfigs);
         }
 
         [Fact]
