@@ -157,6 +157,9 @@ namespace sldtoolboxdata
                 OnPropertyChanged("UiAllowEditContent");
                 OnPropertyChanged("UiAllowEditContentHoleWizard");
                 OnPropertyChanged("UiAllowConfigurePermissions");
+                OnPropertyChanged("UiAllowAddParts");
+                OnPropertyChanged("UiAllowEditFavorites");
+                OnPropertyChanged("UiAllowConfigNameEdit");
 
                 return true;
             }

@@ -93,10 +93,8 @@ namespace sldtoolboxdata
                 if (File.Exists(sRegIniFile))
                 {
                     StringBuilder sb = new StringBuilder(255);
-                    GetPrivateProfileString("OEMNAME", "OEMREGISTRYNAME", "NONE", sb, 255, sRegIniFile);
+                    GetPrivateProfileString("OEMNAME", "OEMREGISTRYNAME", "", sb, 255, sRegIniFile);
                     string nameToUse = sb.ToString();
-                    // The fallback "NONE" has four characters and so would pass this test, making
-                    // a missing key give the root name "NONE".
                     if (nameToUse.Length > 3)
                     {
                         sRootRegistryName = nameToUse;
@@ -109,7 +107,7 @@ namespace sldtoolboxdata
         /// The search order is: current version in the current user hive, then in the local machine
         /// hive, then the 2009 down to 2005 versions in the current user hive only. The first
         /// non-null value wins. Any exception ends the search and returns null, the same as "not
-        /// found". bReadOnly false opens each key for writing. The opened keys are not disposed.
+        /// found". bReadOnly false opens each key for writing. Each opened key is closed once read.
         /// </summary>
         private object GetVersionKey(string sKeyName, bool bReadOnly)
         {
@@ -124,6 +122,7 @@ namespace sldtoolboxdata
                     if (null != regKey)
                     {
                         value = regKey.GetValue(sKeyName);
+                        regKey.Close();
                         if (null != value)
                             return value;
                     }
@@ -131,6 +130,7 @@ namespace sldtoolboxdata
                     if (null != regKey)
                     {
                         value = regKey.GetValue(sKeyName);
+                        regKey.Close();
                         if (null != value)
                             return value;
                     }
@@ -141,6 +141,7 @@ namespace sldtoolboxdata
                 if (null != regKey)
                 {
                     value = regKey.GetValue(sKeyName);
+                    regKey.Close();
                     if (null != value)
                         return value;
                 }
@@ -150,6 +151,7 @@ namespace sldtoolboxdata
                 if (null != regKey)
                 {
                     value = regKey.GetValue(sKeyName);
+                    regKey.Close();
                     if (null != value)
                         return value;
                 }
@@ -159,6 +161,7 @@ namespace sldtoolboxdata
                 if (null != regKey)
                 {
                     value = regKey.GetValue(sKeyName);
+                    regKey.Close();
                     if (null != value)
                         return value;
                 }
@@ -168,6 +171,7 @@ namespace sldtoolboxdata
                 if (null != regKey)
                 {
                     value = regKey.GetValue(sKeyName);
+                    regKey.Close();
                     if (null != value)
                         return value;
                 }
@@ -177,6 +181,7 @@ namespace sldtoolboxdata
                 if (null != regKey)
                 {
                     value = regKey.GetValue(sKeyName);
+                    regKey.Close();
                     if (null != value)
                         return value;
                 }
@@ -265,6 +270,7 @@ namespace sldtoolboxdata
                 regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(sProductRegistryPath);
             }
             regKey.SetValue(sKeyName, sValue);
+            regKey.Close();
         }
         
 

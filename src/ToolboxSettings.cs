@@ -242,7 +242,8 @@ namespace sldtoolboxdata
         {
             get
             {
-                return GenericSmartFastener.Filename;
+                ToolboxFile fast = GenericSmartFastener;
+                return fast == null ? string.Empty : fast.Filename;
             }
         }
 
@@ -1061,7 +1062,7 @@ namespace sldtoolboxdata
         void iToolboxDirectorySelection_OnSmartFastenerChanged(ToolboxFile SmartFastenerSelected)
         {
             this.PopupOpen = false;
-            if ((this.GenericSmartFastener == null && SmartFastenerSelected != null) || this.GenericSmartFastener.PartNumberID != SmartFastenerSelected.PartNumberID)
+            if (SmartFastenerSelected != null && (this.GenericSmartFastener == null || this.GenericSmartFastener.PartNumberID != SmartFastenerSelected.PartNumberID))
             {
                 this.SetGenericSmartFastener((ToolboxFile)SmartFastenerSelected);
                 this.OnPropertyChanged("GenericSmartFastenerFilename");
@@ -1326,7 +1327,7 @@ namespace sldtoolboxdata
 
         public bool ChangeErrorOnReadOnlyMode
         {
-            get { return  _change_read_only_mode; }
+            get { return  !_change_read_only_mode; }
             set { _change_read_only_mode = !value; if (value) this.OnPropertyChanged("ChangeErrorOnReadOnlyMode"); }
         }
 

@@ -84,9 +84,9 @@ namespace sldtoolboxdata
             {
                 sw.WriteLine(mat+" and it's classification "+clas+" not found");
             }
-            if (!classification & material)
+            if (classification & !material)
             {
-                sw.WriteLine(clas+" not found");
+                sw.WriteLine(mat+" not found");
             }
         }
         /// <summary>
@@ -108,7 +108,7 @@ namespace sldtoolboxdata
             {
                 
                 // Only database folders are searched; the favourites folder is ignored.
-                if (folder is SwMaterialDatabase)
+                if (folder is SwMaterialDatabase && (folder as SwMaterialDatabase).Classifications != null)
                 {
                     foreach (SwMaterialClassification classification in (folder as SwMaterialDatabase).Classifications)
                     {
@@ -116,7 +116,7 @@ namespace sldtoolboxdata
                         if (classification.Name.ToString() == "Steel")
                         {
                             issteel = true;
-                            foreach (SwMaterial material in classification.Materials)
+                            foreach (SwMaterial material in classification.Materials ?? new ObservableCollection<SwMaterial>())
                             {
                                 if (material.Name.ToString() == "Alloy Steel")
                                 {
@@ -127,7 +127,7 @@ namespace sldtoolboxdata
                         if (classification.Name.ToString() == "Plastics")
                         {
                             plastics = true;
-                            foreach (SwMaterial material in classification.Materials)
+                            foreach (SwMaterial material in classification.Materials ?? new ObservableCollection<SwMaterial>())
                             {
                                 if (material.Name.ToString() == "PVC Rigid")
                                 {
@@ -138,7 +138,7 @@ namespace sldtoolboxdata
                         if (classification.Name.ToString() == "Woods")
                         {
                             woods = true;
-                            foreach (SwMaterial material in classification.Materials)
+                            foreach (SwMaterial material in classification.Materials ?? new ObservableCollection<SwMaterial>())
                             {
                                 if (material.Name.ToString() == "Balsa")
                                 {

@@ -58,7 +58,7 @@ namespace sldtoolboxdata
 
 					// Reads OEMREGISTRYNAME from the [OEMNAME] section. The buffer holds 255
 					// characters, so longer values come back cut short.
-					GetPrivateProfileString("OEMNAME", "OEMREGISTRYNAME", "NONE", temp, 255, sPath);
+					GetPrivateProfileString("OEMNAME", "OEMREGISTRYNAME", "", temp, 255, sPath);
 					string sValue = temp.ToString();
 					// Only a value longer than three characters replaces the default root name.
 					if (sValue.Length > 3)
@@ -178,6 +178,7 @@ namespace sldtoolboxdata
 			if (key != null)
 			{
 				oKeyValue = key.GetValue(sKeyName);
+				key.Close();
 				if (oKeyValue != null)
 				{
 					return true;
@@ -209,6 +210,7 @@ namespace sldtoolboxdata
                 if (key != null)
                 {
                     oKeyValue = key.GetValue(sKeyName);
+                    key.Close();
                     if (oKeyValue != null)
                         return oKeyValue;
                 }
@@ -217,36 +219,37 @@ namespace sldtoolboxdata
                 if (key != null)
                 {
                     oKeyValue = key.GetValue(sKeyName);
+                    key.Close();
                     if (oKeyValue != null)
                         return oKeyValue;
                 }
 
-                if (GetPreviousVersionKey("solidworks 2011", sKeyName, !bReadOnly, ref oKeyValue))
+                if (GetPreviousVersionKey("solidworks 2011", sKeyName, bReadOnly, ref oKeyValue))
                 {
                     return oKeyValue;
                 }
 
-                if (GetPreviousVersionKey("solidworks 2010", sKeyName, !bReadOnly, ref oKeyValue))
+                if (GetPreviousVersionKey("solidworks 2010", sKeyName, bReadOnly, ref oKeyValue))
                 {
                     return oKeyValue;
                 }
 
-                if (GetPreviousVersionKey("solidworks 2009", sKeyName, !bReadOnly, ref oKeyValue))
+                if (GetPreviousVersionKey("solidworks 2009", sKeyName, bReadOnly, ref oKeyValue))
                 {
                     return oKeyValue;
                 }
 
-                if (GetPreviousVersionKey("solidworks 2008", sKeyName, !bReadOnly, ref oKeyValue))
+                if (GetPreviousVersionKey("solidworks 2008", sKeyName, bReadOnly, ref oKeyValue))
                 {
                     return oKeyValue;
                 }
 
-                if (GetPreviousVersionKey("solidworks 2007", sKeyName, !bReadOnly, ref oKeyValue))
+                if (GetPreviousVersionKey("solidworks 2007", sKeyName, bReadOnly, ref oKeyValue))
                 {
                     return oKeyValue;
                 }
 
-                if (GetPreviousVersionKey("solidworks 2006", sKeyName, !bReadOnly, ref oKeyValue))
+                if (GetPreviousVersionKey("solidworks 2006", sKeyName, bReadOnly, ref oKeyValue))
                 {
                     return oKeyValue;
                 }
@@ -394,6 +397,7 @@ namespace sldtoolboxdata
 
             // Every typed overload ends here, so all values are stored as string (REG_SZ) values.
             key.SetValue(sKeyName, sValue);
+            key.Close();
         }
         /// <summary>
         /// Set the int value into the registry.  For more information about registry usage,

@@ -54,6 +54,20 @@ namespace sldtoolboxdata.Tests
         }
 
         [Fact]
+        public void ErrorOnReadOnlyModeSetThroughItsBindingIsSavedAndReadBack()
+        {
+            ToolboxSettings settings = new ToolboxSettings();
+            settings.ChangeErrorOnReadOnlyMode = true;
+            Assert.True(settings.ChangeErrorOnReadOnlyMode);
+            string sError = "";
+            Assert.True(settings.Save(ref sError));
+
+            ToolboxSettings reloaded = new ToolboxSettings();
+            Assert.True(reloaded.ChangeErrorOnReadOnlyMode);
+            Assert.False(reloaded.ChangeAlwaysReadOnlyMode);
+        }
+
+        [Fact]
         public void PartsModeWithAMissingCopyFolderIsRefused()
         {
             Assert.Equal(ErrorEnums.eFailedToSaveFile, new ToolboxLibrary().ApiSetToolboxSettings(false, true, false, Path.Combine(_db.DataFolder, "missing"), "Filename", "Configuration Name", "Description"));
