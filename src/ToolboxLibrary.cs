@@ -456,7 +456,7 @@ namespace sldtoolboxdata
                 if (bValidated)
                 {
                     TbReg reg = new TbReg("Solidworks Toolbox Browser");
-                    reg.SetValue("IndexValidation", DateTime.Now.ToString());
+                    reg.SetValue("IndexValidation", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             clockValidate.Stop();

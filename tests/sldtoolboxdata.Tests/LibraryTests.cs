@@ -1,5 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
+using SolidWorks.Interop.swdocumentmgr;
 using sldtoolboxdata;
 using Xunit;
 
@@ -30,6 +33,34 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(ErrorEnums.eOk, second.Initialize(_folder));
             Assert.True(second.GetIndexFileCreationTime(out string created));
             Assert.False(string.IsNullOrEmpty(created));
+        }
+
+        [Fact]
+        public void TheIndexValidationTimeIsStoredSoThatItReadsBackUnderAnotherCulture()
+        {
+            SwDMApplication app = new SwDMApplication();
+            TestParts.Washer(Path.Combine(_folder, "washer.sldprt"), app);
+            TestParts.Initialize(_folder, app);
+            File.SetLastWriteTime(Path.Combine(_folder, "ToolboxFiles.index"), DateTime.Now.AddHours(-1));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            using (RegistrySettings registry = new RegistrySettings())
+            {
+                registry.Set("Solidworks Toolbox Browser", "IndexValidation", DateTime.Now.AddHours(-1).ToString(CultureInfo.InvariantCulture));
+                try
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                    TestParts.Initialize(_folder, app);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+
+                string sValidation = "";
+                Assert.True(new TbReg("Solidworks Toolbox Browser").GetStringValue("IndexValidation", ref sValidation));
+                Assert.True(DateTime.TryParse(sValidation, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime validated), sValidation);
+                Assert.True(DateTime.Now.Subtract(validated).TotalMinutes < 5.0);
+            }
         }
 
         [Fact]
