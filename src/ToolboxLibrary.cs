@@ -2530,6 +2530,7 @@ namespace sldtoolboxdata
                                 if (xlWsRemoved.Name.Equals(sheetName))
                                 {
                                     workSheet = xlWsRemoved;
+                                    workSheet.Cells.Clear();
                                     break;
                                 }
                             }
@@ -2626,6 +2627,7 @@ namespace sldtoolboxdata
             catch (Exception exc)
             {
                 string errorMessage = "  exception caught " + exc.Message;
+                retVal = ErrorEnums.eExceptionCaught;
                 if (m_ExcelApp != null)
                 {
                     m_ExcelApp.Quit();

@@ -232,6 +232,13 @@ namespace Microsoft.Office.Interop.Excel
             set { range.Style.NumberFormat.Format = value; }
         }
 
+        // Empties the cells of their values and formats.
+        public object Clear()
+        {
+            range.Clear();
+            return null;
+        }
+
         public Font Font { get { return new Font(range); } }
 
         public Range EntireColumn

@@ -90,6 +90,8 @@ namespace sldtoolboxdata.Tests
         public void AHoleWizardItemExportsOneSheetATableAndImportsAChangedValue()
         {
             string file = ExportHoleWizardItem(Counterbore);
+            string again = Directory.CreateDirectory(Path.Combine(_folder, "again")).FullName;
+            Assert.Equal(ErrorEnums.eOk, new ToolboxLibrary().ApiExportHoleWizardItem(Counterbore, again));
 
             using (XLWorkbook workbook = new XLWorkbook(file))
             {
@@ -116,14 +118,24 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(0, Number("select count(*) from [TM_DATA_HW_SCREWCLEARANCES] where [Size]='M6'"));
             Assert.Equal(2, Number("select count(*) from [TM_DATA_HW_SCREWCLEARANCES]"));
 
-            // The same library exports the imported value again.
-            string again = Directory.CreateDirectory(Path.Combine(_folder, "again")).FullName;
+            // The same library exports the imported value again, over the workbook of the first
+            // export, whose sheet of screw clearances has a row more than the table now.
             Assert.Equal(ErrorEnums.eOk, library.ApiExportHoleWizardItem(Counterbore, again));
             using (XLWorkbook workbook = new XLWorkbook(Path.Combine(again, Path.GetFileName(file))))
             {
                 Assert.Equal(new[] { "Sizes", "Thread Data", "Screw Clearances" }, workbook.Worksheets.Select(s => s.Name));
                 Assert.Equal("5.7", workbook.Worksheet("Sizes").Cell("C3").GetString());
+                Assert.Equal(3, workbook.Worksheet("Screw Clearances").LastRowUsed().RowNumber());
             }
+        }
+
+        [Fact]
+        public void AnExportThatCannotWriteItsWorkbookFails()
+        {
+            // A folder stands where the workbook should be written.
+            Directory.CreateDirectory(Path.Combine(_folder, "Test Metric_Tapped Holes_Tapped Hole.xlsx"));
+
+            Assert.Equal(ErrorEnums.eExceptionCaught, new ToolboxLibrary().ApiExportHoleWizardItem(Tapped, _folder));
         }
 
         [Fact]
