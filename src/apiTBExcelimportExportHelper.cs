@@ -78,10 +78,11 @@ namespace sldtoolboxdata
         {
             ErrorEnums exportResult = ErrorEnums.eOk;
 
+            Excel.Application excelApp = null;
             try
             {
                 // Create the workbook with excel interop
-                Excel.Application excelApp = new Excel.Application();
+                excelApp = new Excel.Application();
                 excelApp.Visible = false;
                 Excel.Workbooks workBooks = excelApp.Workbooks;
                 Excel.Workbook workBook = workBooks.Add(System.Reflection.Missing.Value);
@@ -226,7 +227,16 @@ namespace sldtoolboxdata
             } // try stmt
             catch (Exception)
             {
-                exportResult = ErrorEnums.eInvalidPartNumber;
+                exportResult = ErrorEnums.eExceptionCaught;
+                if (excelApp != null)
+                {
+                    excelApp.Quit();
+                    while (ComObjectUtil.ReleaseComObject(excelApp) != 0)
+                    {
+                        // do nothing
+                    }
+                }
+                excelApp = null;
             }
 
             return exportResult;
@@ -485,7 +495,7 @@ namespace sldtoolboxdata
             }
             catch (Exception)
             {
-                importResult = ErrorEnums.eInvalidPartNumber;
+                importResult = ErrorEnums.eExceptionCaught;
                 if (excelApp != null)
                 {
                     excelApp.Quit();
