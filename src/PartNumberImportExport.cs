@@ -70,7 +70,7 @@ namespace sldtoolboxdata
                     // numbers and configuration names as typed strings, without numeric or date
                     // conversion, so they read back unchanged on import.
                     range.NumberFormat = "@";
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(range);
+                    ComObjectUtil.ReleaseComObject(range);
 
                     string sCellID;
                     int nCol;
@@ -98,10 +98,10 @@ namespace sldtoolboxdata
                                     Microsoft.Office.Interop.Excel.Range myrange = oSheet.get_Range(sCellID, sCellID);
                                     Microsoft.Office.Interop.Excel.Font fontmy = myrange.Font;
                                     fontmy.Bold = true;
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(fontmy);
+                                    ComObjectUtil.ReleaseComObject(fontmy);
                                     // true bold in new read-write excel mode.
                                     myrange.Value2 = dc.Caption;
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(myrange);
+                                    ComObjectUtil.ReleaseComObject(myrange);
                                 }
                             }
                             // Skips the heading row and one blank row, so data starts at row 6.
@@ -136,7 +136,7 @@ namespace sldtoolboxdata
                         range = oSheet.get_Range(GetRange(nRow, 1), GetRange(nRow, nColumns));
                         // Writes the whole row in one COM call instead of one call per cell.
                         range.set_Value(System.Reflection.Missing.Value, strValues);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(range);
+                        ComObjectUtil.ReleaseComObject(range);
 
                         nRow++;
                         if (workerThread != null)
@@ -156,7 +156,7 @@ namespace sldtoolboxdata
                         sCellID = GetRange(1, i);
                         oRange = oSheet.get_Range(sCellID, sCellID);
                         oRange.EntireColumn.AutoFit();
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(oRange);
+                        ComObjectUtil.ReleaseComObject(oRange);
                     }
 
                     // Where is this going to save the file?...dont care just overwrite its all scripted anyway,
@@ -169,13 +169,13 @@ namespace sldtoolboxdata
                     oWB.Close(true, sExportFilename, System.Reflection.Missing.Value);
 
                     oWBs.Close();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(oSheet);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(oWB);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(oWBs);
+                    ComObjectUtil.ReleaseComObject(oSheet);
+                    ComObjectUtil.ReleaseComObject(oWB);
+                    ComObjectUtil.ReleaseComObject(oWBs);
  
                     // Close Excel
                     oXL.Quit();
-                    while (System.Runtime.InteropServices.Marshal.ReleaseComObject(oXL) != 0) ;
+                    while (ComObjectUtil.ReleaseComObject(oXL) != 0) ;
 
                     // a well respected work-around for hard to release azz.
                     oSheet = null;
@@ -208,7 +208,7 @@ namespace sldtoolboxdata
             {
                 sRet = oRange.Value2.ToString();
             }
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(oRange);
+            ComObjectUtil.ReleaseComObject(oRange);
             oRange = null;
 
             return sRet;
@@ -378,9 +378,9 @@ namespace sldtoolboxdata
                         oWB.Close(true, sImportFilename, System.Reflection.Missing.Value);
                         oWBs.Close();
 
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(oSheet);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(oWB);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(oWBs);
+                        ComObjectUtil.ReleaseComObject(oSheet);
+                        ComObjectUtil.ReleaseComObject(oWB);
+                        ComObjectUtil.ReleaseComObject(oWBs);
                         oSheet = null;
                     }
                     else
@@ -391,7 +391,7 @@ namespace sldtoolboxdata
 
                     // Close Excel
                     oXL.Quit();
-                    while (System.Runtime.InteropServices.Marshal.ReleaseComObject(oXL) != 0) ;
+                    while (ComObjectUtil.ReleaseComObject(oXL) != 0) ;
 
                     // a well respected work-around for hard to release azz.
                     oXL = null;
