@@ -23,6 +23,7 @@ namespace sldtoolboxdata
         public bool Export(string sExportFilename, ToolboxFile theFastener, System.ComponentModel.BackgroundWorker workerThread)
         {
             bool ret = true;
+            Microsoft.Office.Interop.Excel._Application oXL = null;
 
             // The culture override covers the whole Excel session and is restored when the using
             // block ends, including when an exception is caught.
@@ -30,7 +31,7 @@ namespace sldtoolboxdata
             {
                 try 
                 {
-                    Microsoft.Office.Interop.Excel._Application oXL = new Microsoft.Office.Interop.Excel.ApplicationClass();
+                    oXL = new Microsoft.Office.Interop.Excel.ApplicationClass();
                     oXL.Visible = false;
                     Microsoft.Office.Interop.Excel.Workbooks oWBs = oXL.Workbooks;
 
@@ -49,8 +50,8 @@ namespace sldtoolboxdata
 
                     // Write the headings
                     bool bHavePrintedHeadings = false;
-                    // Works on a clone, so the export never changes the solver's own table.
-                    System.Data.DataTable solverTable = theFastener.Solver.SolveTable.Clone();
+                    // Works on a copy, so the export never changes the solver's own table.
+                    System.Data.DataTable solverTable = theFastener.Solver.SolveTable.Copy();
                     int nColumns = solverTable.Columns.Count;
                     // Five rows more than the table: rows 1 and 2 hold the name and ID, row 3 is
                     // blank, row 4 holds the headings and row 5 is blank. Data starts at row 6.
@@ -89,9 +90,15 @@ namespace sldtoolboxdata
                             // Print column headings.
                             foreach (DataColumn dc in solverTable.Columns)
                             {
-                                // Columns whose captions start with "hidden_" get no heading cell,
-                                // so the visible headings are packed to the left.
-                                if (!dc.Caption.StartsWith("hidden_"))
+                                // Hidden and temp user columns get no heading cell, as they get no
+                                // data cell, so the visible headings are packed to the left.
+                                if (!dc.Caption.StartsWith("hidden_") &&
+                                    !dc.Caption.StartsWith("User Description") &&
+                                    !dc.Caption.StartsWith("Descrption Expression") &&
+                                    !dc.Caption.StartsWith("User PartNum") &&
+                                    !dc.Caption.StartsWith("PartNum Expression") &&
+                                    !dc.Caption.StartsWith("User Comment") &&
+                                    !dc.Caption.StartsWith("Comment Expression"))
                                 {
                                     sCellID = GetRange(nRow, nCol++);
                                     // true bold in new read-write excel mode.
@@ -191,6 +198,11 @@ namespace sldtoolboxdata
                 {
                     iErrorMessage = "Export Failed, '" + ex.Message + "'";
                     ret = false;
+                    if (oXL != null)
+                    {
+                        oXL.Quit();
+                        while (ComObjectUtil.ReleaseComObject(oXL) != 0) ;
+                    }
                 }
             }
             return ret;
@@ -257,19 +269,19 @@ namespace sldtoolboxdata
 
         /// <summary>
         /// Returns eOk only when the workbook opened, cell B2 matches this fastener's part-number
-        /// ID and the row 4 headings match the translated captions. Any exception returns
-        /// eExceptionCaught straight from the catch, so the Quit and release steps below are not
-        /// reached on that path.
+        /// ID and the row 4 headings match the translated captions. Any exception quits and
+        /// releases Excel and returns eExceptionCaught.
         /// </summary>
         public ErrorEnums Import(string sImportFilename, ToolboxFile theFastener, System.ComponentModel.BackgroundWorker workerThread)
         {
             ErrorEnums ret = ErrorEnums.eOk;
+            Microsoft.Office.Interop.Excel._Application oXL = null;
 
             using (new ForceEnglishCulture())
             {
                 try
                 {
-                    Microsoft.Office.Interop.Excel._Application oXL = new Microsoft.Office.Interop.Excel.ApplicationClass();
+                    oXL = new Microsoft.Office.Interop.Excel.ApplicationClass();
                     oXL.Visible = false;
                     Microsoft.Office.Interop.Excel.Workbooks oWBs = oXL.Workbooks;
 
@@ -332,9 +344,8 @@ namespace sldtoolboxdata
                                         dr[nColComment] = sComment;
                                     }
 
-                                    // Import the user columns as well, assumes the user columns stay in the same sequential order between the worksheet
-                                    // and the dataTable (as indeed they do).
-                                    int nColNumber = nColComment + 1;   // 0 index to 1 index.
+                                    // Import the user columns as well, each from the sheet column of its table column (0 index to 1 index),
+                                    // as the columns above.
                                     if (theFastener.Solver.ColumnData != null)
                                     {
                                         foreach (ColumnData cd in theFastener.Solver.ColumnData)
@@ -342,10 +353,7 @@ namespace sldtoolboxdata
                                             // The comments is always imported
                                             if (cd.iColumnType == ColumnType.colCustomProperty)
                                             {
-                                                // The sheet column stays at nColNumber + 1 for every
-                                                // custom-property column, because nColNumber is
-                                                // never advanced inside the loop.
-                                                if (GetValueInSpreadsheet(oSheet, sConfigName, nColConfigName + 1, ref nRow, (nColNumber + 1), ref sUserValue, maxRows))
+                                                if (GetValueInSpreadsheet(oSheet, sConfigName, nColConfigName + 1, ref nRow, (cd.iColumnNumber + 1), ref sUserValue, maxRows))
                                                 {
                                                     dr[cd.iColumnNumber] = sUserValue;
                                                 }
@@ -402,7 +410,12 @@ namespace sldtoolboxdata
                 }
                 catch (Exception)
                 {
-                    // Excel might not even be open anymore, so lets not try to close
+                    // Quitting Excel closes the workbook as well.
+                    if (oXL != null)
+                    {
+                        oXL.Quit();
+                        while (ComObjectUtil.ReleaseComObject(oXL) != 0) ;
+                    }
                     return ErrorEnums.eExceptionCaught;
                 }
             }

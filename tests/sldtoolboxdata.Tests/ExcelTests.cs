@@ -81,6 +81,20 @@ namespace sldtoolboxdata.Tests
             }
         }
 
+        /// <summary>
+        /// Calls Export or Import of the internal PartNumberImportExport, with the headings named.
+        /// </summary>
+        private static object PartNumberImportExport(string method, string workbookFile, ToolboxFile file)
+        {
+            Type type = typeof(ToolboxLibrary).Assembly.GetType("sldtoolboxdata.PartNumberImportExport");
+            object importExport = Activator.CreateInstance(type);
+            type.GetProperty("transTextPartNumber").SetValue(importExport, "Part Number");
+            type.GetProperty("transTextPartNumberDescription").SetValue(importExport, "Description");
+            type.GetProperty("transTextComment").SetValue(importExport, "Comment");
+            type.GetProperty("transTextConfigName").SetValue(importExport, "Configuration Name");
+            return type.GetMethod(method).Invoke(importExport, new object[] { workbookFile, file, null });
+        }
+
         private double Number(string sql)
         {
             return Convert.ToDouble(_db.Scalar(sql));
@@ -249,6 +263,37 @@ namespace sldtoolboxdata.Tests
             Assert.Contains("Finish=zinc", file.IPartNumbers.GetPartNumberByConfigName("Washer M8").GridValues.Split('^'));
             Assert.Equal("W-6", file.IPartNumbers.GetPartNumberByConfigName("Washer M6").PartNumberValue);
             Assert.Equal(2, file.IPartNumbers.Count);
+        }
+
+        [Fact]
+        public void PartNumbersExportEveryConfigurationAndImportEachCustomPropertyFromItsColumn()
+        {
+            Directory.CreateDirectory(Path.Combine(_parts, "ISO"));
+            CustomPropertyDefinitions definitions = new CustomPropertyDefinitions();
+            foreach (string name in new[] { "Finish", "Grade" })
+                definitions.AddCustomProperty(new CustomPropertyDefinition(name, CustomPropertyType.eInput, true, false, true, false, Guid.NewGuid()));
+            TestParts.Write(_washer, _app, TestParts.WasherData(), definitions);
+            ToolboxFile file = TestParts.Load(_washer, _app);
+            System.Data.DataTable table = file.Solver.getSolveTable();
+            string workbookFile = Path.Combine(_folder, "washer.xlsx");
+
+            Assert.Equal(true, PartNumberImportExport("Export", workbookFile, file));
+            using (XLWorkbook workbook = new XLWorkbook(workbookFile))
+            {
+                IXLWorksheet sheet = workbook.Worksheet(1);
+                Assert.Equal(new[] { "Size", "Finish", "Grade", "Comment", "Part Number", "Description", "Configuration Name" },
+                    sheet.Row(4).CellsUsed().Select(c => c.GetString()));
+                Assert.Equal(new[] { "Washer M6", "Washer M8", "Washer M10" }, new[] { 6, 7, 8 }.Select(r => sheet.Cell(r, 7).GetString()));
+            }
+            Edit(workbookFile, workbook =>
+            {
+                workbook.Worksheet(1).Cell("B7").Value = "zinc";
+                workbook.Worksheet(1).Cell("C7").Value = "A2";
+            });
+
+            Assert.Equal(ErrorEnums.eOk, PartNumberImportExport("Import", workbookFile, file));
+
+            Assert.Equal(new object[] { "zinc", "A2" }, new[] { 1, 2 }.Select(c => table.Rows[1][c]));
         }
 
         [Fact]
