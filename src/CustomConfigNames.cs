@@ -128,7 +128,7 @@ namespace sldtoolboxdata
                         sCustomConfigName = dr[theSolver.GetColumn(ColumnType.colConfigName)].ToString();
                         if (this.AddOrUpdateCustomConfigNameRecord(sConfigName, sCustomConfigName) == true)
                         {
-                            this.Dirty = false;
+                            this.Dirty = true;
                         }
                     }
                 }
@@ -246,8 +246,8 @@ namespace sldtoolboxdata
                                 dr.Delete();
                                 // A list loaded for the first time here skips the deleted row,
                                 // because Select returns only current rows, so Find returns null
-                                // and nothing has to be removed.
-                                CustomConfigName ccn = this.CustomConfigNameItems.Find((CustomConfigName custConfigName) =>
+                                // and nothing has to be removed; with no row left there is no list.
+                                CustomConfigName ccn = this.CustomConfigNameItems?.Find((CustomConfigName custConfigName) =>
                                        (custConfigName.ConfigNameValue.Equals(sConfigName, StringComparison.CurrentCultureIgnoreCase)));
                                 if (ccn != null)
                                 {

@@ -148,7 +148,7 @@ namespace sldtoolboxdata
                         sCustomDesignation = dr[theSolver.GetColumn(ColumnType.colDesignation)].ToString();
                         if (this.AddOrUpdateCustomDesignationRecord(sConfigName, sDesignation, sCustomDesignation) == true)
                         {
-                            this.Dirty = false;
+                            this.Dirty = true;
                         }
                     }
                 }
@@ -268,8 +268,9 @@ namespace sldtoolboxdata
                             {
                                 dr.Delete();
                                 // A list loaded for the first time here skips the deleted row,
-                                // because Select returns only current rows, so Find returns null.
-                                CustomDesignation cd = this.CustomDesignationItems.Find((CustomDesignation custDesignation) =>
+                                // because Select returns only current rows, so Find returns null;
+                                // with no row left there is no list.
+                                CustomDesignation cd = this.CustomDesignationItems?.Find((CustomDesignation custDesignation) =>
                                        (custDesignation.ConfigNameValue.Equals(sConfigName, StringComparison.CurrentCultureIgnoreCase)));
                                 if (cd != null)
                                 {

@@ -143,5 +143,30 @@ namespace sldtoolboxdata.Tests
             solver.SolveForGivenConfig("Bolt-8-30");
             Assert.Equal("zinc", file.Solver.GetRuleDefValue(finish));
         }
+
+        [Fact]
+        public void ACustomNameOrDesignationTakenFromTheSolveTableMarksTheFileAndCanBeResetUnread()
+        {
+            // each taken by its own SaveFromSolveTable, with nothing else changed in the file
+            ToolboxFile file = Reload();
+            DataRow row = file.Solver.getSolveTable().Rows[int.Parse(file.getFirstConfigNameRow("M8x1.25x30")) - 1];
+            row[file.Solver.GetColumn(ColumnType.colConfigName)] = "Bolt-8-30";
+            file.CustomConfigNames.SaveFromSolveTable(file.Solver);
+            Assert.Equal(ErrorEnums.eOk, file.Save());
+            file = Reload();
+            row = file.Solver.getSolveTable().Rows[int.Parse(file.getFirstConfigNameRow("M8x1.25x30")) - 1];
+            row[file.Solver.GetColumn(ColumnType.colDesignation)] = "ISO 4017 M8x30";
+            file.CustomDesignations.SaveFromSolveTable(file.Solver);
+            Assert.Equal(ErrorEnums.eOk, file.Save());
+
+            file = Reload();
+            Assert.Equal("Bolt-8-30", file.CustomConfigNames.GetCustomConfigNameByConfigName("M8x1.25x30"));
+            Assert.Equal("ISO 4017 M8x30", file.CustomDesignations.GetCustomDesignationByConfigName("M8x1.25x30"));
+            // the only stored record set back to its default before the records were ever read
+            file = Reload();
+            Assert.True(file.CustomConfigNames.AddOrUpdateCustomConfigNameRecord("M8x1.25x30", "M8x1.25x30"));
+            Assert.True(file.CustomDesignations.AddOrUpdateCustomDesignationRecord("M8x1.25x30", "ISO 4017 - M8x1.25x30", "ISO 4017 - M8x1.25x30"));
+            Assert.Equal("", file.CustomConfigNames.GetCustomConfigNameByConfigName("M8x1.25x30"));
+        }
     }
 }
