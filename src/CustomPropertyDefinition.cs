@@ -83,10 +83,7 @@ namespace sldtoolboxdata
 
         public override int GetHashCode()
         {
-            return _name.GetHashCode() ^ _type.GetHashCode() ^
-                _add_as_cfg_property.GetHashCode() ^
-                _new.GetHashCode() ^
-                _is_material.GetHashCode();
+            return _guid.GetHashCode();
         }
 
         /// <summary>
@@ -498,9 +495,8 @@ namespace sldtoolboxdata
                     break;
                 }
             OnPropertyChanged("Values");
-            // hasEmptyValue is false whenever AddEmptyValue is off or the type is not a choice
-            // list, so in those cases a blank row is appended on each removal.
-            if (!hasEmptyValue())
+            // A blank row is appended only where blank rows are on and none is left.
+            if (this._add_empty_value && _type == CustomPropertyType.eChoiceList && !hasEmptyValue())
                 this.AddCustomPropertyValue(new CustomPropertyValue(this));
         }
 

@@ -6,7 +6,8 @@ using System.Collections;
 namespace sldtoolboxdata
 {
     /// <summary>
-    /// The set of definitions. The collection stays null until the first add, so Items can be null.
+    /// The set of definitions. The collection stays null until the first add, so Items can be null;
+    /// enumerating such a set yields nothing.
     /// </summary>
     [Serializable]
     public class CustomPropertyDefinitions : IEnumerable, ICloneable
@@ -159,6 +160,10 @@ namespace sldtoolboxdata
 
         public IEnumerator GetEnumerator()
         {
+            if (this.iCustomPropertyDefinitions == null)
+            {
+                return new CustomPropertyDefinition[0].GetEnumerator();
+            }
             return (IEnumerator)this.iCustomPropertyDefinitions.GetEnumerator();
         }
 

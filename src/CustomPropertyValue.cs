@@ -201,8 +201,8 @@ namespace sldtoolboxdata
                     return;
                 _enabled = value;
                 // Disabling the default hands the flag to the first value still enabled, in list
-                // order. This value is already disabled at this point, so the search never picks
-                // it. When no value is enabled, no other value receives the flag.
+                // order, and this value gives it up. This value is already disabled at this point,
+                // so the search never picks it. When no value is enabled, this value keeps the flag.
                 if (!_enabled && _default)
                 {
                     if (_definition != null)
@@ -211,6 +211,7 @@ namespace sldtoolboxdata
                             if (val.Enabled)
                             {
                                 val.iSetDefault(true); // if the new disabled has been the default, try to find the other one.
+                                this.iSetDefault(false);
                                 break;
                             }
                         }
@@ -351,7 +352,7 @@ namespace sldtoolboxdata
                 if (_definition != null)
                     foreach (CustomPropertyValue val in _definition.Values)
                     {
-                        if (val != this && val.Enabled)
+                        if (!object.ReferenceEquals(val, this) && val.Enabled)
                         {
                             any = true;
                             break;
@@ -403,7 +404,7 @@ namespace sldtoolboxdata
 
                 for (int i = 1; i < _definition.Values.Count; i++)
                 {
-                    if (_definition.Values[i] == this)
+                    if (object.ReferenceEquals(_definition.Values[i], this))
                     {
                         if (!string.IsNullOrEmpty(_definition.Values[(i - 1)].Value))
                         {

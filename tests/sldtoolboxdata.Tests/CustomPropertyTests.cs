@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using SolidWorks.Interop.swdocumentmgr;
 using sldtoolboxdata;
 using Xunit;
@@ -166,6 +167,39 @@ namespace sldtoolboxdata.Tests
             Apply((ToolboxItemBase)library.LoadByFileName(_bolt), "Finish");
             Assert.Equal(ErrorEnums.eOk, library.Save());
             Assert.Equal(new[] { "Finish: ", "Finish=" }, Solve(Initialize(), "hex bolt.sldprt", "M8x1.25x30"));
+        }
+
+        [Fact]
+        public void ValuesKeepOneDefaultAddNoBlankRowUnaskedAndOpenTheRowAfterTheLastFilledOne()
+        {
+            CustomPropertyDefinition finish = new CustomPropertyDefinition("Finish", CustomPropertyType.eChoiceList, true, false, true, false, Guid.NewGuid());
+            CustomPropertyValue zinc = finish.AddCustomPropertyValue("Zinc", "", "", "", 1, 0);
+            zinc.Default = true;
+            finish.AddCustomPropertyValue("Black", "", "", "", 2, 1);
+            // the default moves to Black and stays there when Zinc comes back
+            zinc.Enabled = false;
+            zinc.Enabled = true;
+            Assert.Equal("Black", finish.DefaultValue);
+
+            // blank rows are off
+            finish.RemoveCustomPropertyValue(zinc);
+            Assert.Equal(new[] { "Black" }, finish.Values.Select(value => value.Value));
+
+            CustomPropertyValue first = finish.AddCustomPropertyValue("", "", "", "", 3, 1);
+            CustomPropertyValue second = finish.AddCustomPropertyValue("", "", "", "", 4, 2);
+            Assert.True(first.CanRowbeEnabled);
+            Assert.False(second.CanRowbeEnabled);
+        }
+
+        [Fact]
+        public void DefinitionsAreFoundByTheirIdentityAndAnEmptySetEnumerates()
+        {
+            CustomPropertyDefinition finish = new CustomPropertyDefinition();
+            HashSet<CustomPropertyDefinition> set = new HashSet<CustomPropertyDefinition> { finish };
+            Assert.Contains((CustomPropertyDefinition)finish.Clone(), set);
+            finish.Name = "Finish";
+            Assert.Contains(finish, set);
+            Assert.Empty(new CustomPropertyDefinitions());
         }
     }
 }
