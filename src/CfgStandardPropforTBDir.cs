@@ -66,10 +66,10 @@ namespace sldtoolboxdata
                         //get m_CfgUserExpression from first child when user description expression is same among files
                         else if (this.HasSameUserDescExpression == true)
                         {
-                            // Only the first child is read because HasSameUserDescExpression has
-                            // just confirmed every child agrees; an empty Children list yields
-                            // true from CfgTriStateEnabled, so Children[0] could throw here.
-                            m_CfgUserExpression = _Dir.Children[0].getStandardPropertyInstance(_StdPropType).CfgUserExpression;
+                            // Only the first child with an expression is read because
+                            // HasSameUserDescExpression has just confirmed every child agrees; an
+                            // empty folder has none and keeps its own value.
+                            m_CfgUserExpression = _Dir.Children.Select(child => child.getStandardPropertyInstance(_StdPropType).CfgUserExpression).FirstOrDefault(expression => expression != null) ?? m_CfgUserExpression;
                         }
                     }
                     else if (m_CfgUserExpression == null || m_CfgUserExpression.Equals("Multiple expressions defined"))
@@ -125,7 +125,7 @@ namespace sldtoolboxdata
                         {
                             // Same first-child shortcut as the expression getter, justified by the
                             // same agreement check.
-                            m_DescriptionExpressionValue = _Dir.Children[0].getStandardPropertyInstance(_StdPropType).CfgUserExprSample;
+                            m_DescriptionExpressionValue = _Dir.Children.Select(child => child.getStandardPropertyInstance(_StdPropType).CfgUserExprSample).FirstOrDefault(sample => sample != null) ?? m_DescriptionExpressionValue;
                         }
                     }
                 }
@@ -393,6 +393,8 @@ namespace sldtoolboxdata
                 bool isSameDescExpr = true;
                 string desc_expr_value1 = null;
                 string desc_expr_value2 = null;
+                // The subfolders' baseline starts fresh on every scan, whichever getter asks.
+                Prevtemp_CfgUserExpression = null;
 
                 if (_Dir.Children == null)
                 {
@@ -408,9 +410,8 @@ namespace sldtoolboxdata
                         ToolboxDirectory Dir = ChildObj as ToolboxDirectory;
                         if (Dir.getStandardPropertyInstance(_StdPropType).HasSameUserDescExpression)
                         {
-                            // Subfolder expressions are compared through fields, so the comparison
-                            // baseline persists between calls; the CfgUserExpression getter resets
-                            // them first.
+                            // Subfolder expressions are compared through fields, reset at the top
+                            // of each scan.
                             temp_CfgUserExpression = Dir.getStandardPropertyInstance(_StdPropType).CfgUserExpression;
 
                             if (Prevtemp_CfgUserExpression == null)
@@ -423,10 +424,11 @@ namespace sldtoolboxdata
                                 Prevtemp_CfgUserExpression = temp_CfgUserExpression;
 
                             }
-                            else
+                            else if (temp_CfgUserExpression != null)
                             {
                                 // A differing subfolder sets the result but keeps scanning, while
-                                // a differing file returns at once.
+                                // a differing file returns at once. An empty subfolder has no
+                                // expression and differs from none.
                                 isSameDescExpr = false;
                             }
                         }
@@ -457,8 +459,11 @@ namespace sldtoolboxdata
                         }
                     }
                 }
-                // Files and subfolders are compared only among themselves, never against each
-                // other, so a folder can report agreement while its files and subfolders differ.
+                // The files' expression must also be the subfolders' one.
+                if (desc_expr_value2 != null && Prevtemp_CfgUserExpression != null && desc_expr_value2 != Prevtemp_CfgUserExpression)
+                {
+                    return false;
+                }
                 return isSameDescExpr;
             }
         }

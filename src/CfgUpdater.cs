@@ -43,8 +43,7 @@ namespace sldtoolboxdata
 
         void updateBaseItems(ToolboxItemBase iToolboxItem, string iInputExpression)
         {
-            // A root without children is handled as a single file, so a childless root must be a
-            // ToolboxFile for the cast to succeed.
+            // A file is handled as a single item; a folder without children has nothing to update.
             if (0 < iToolboxItem.Children.Count)
             {
                 foreach (ToolboxItemBase item in iToolboxItem.Children)
@@ -65,7 +64,7 @@ namespace sldtoolboxdata
                     }
                 }
             }
-            else
+            else if (iToolboxItem is ToolboxFile)
             {
                 ((ToolboxFile)iToolboxItem).ResetSolver();
 
@@ -111,7 +110,7 @@ namespace sldtoolboxdata
         }
 
         /// <summary>
-        /// Counts the leaves that updateBaseItems visits. An item with no children counts as one.
+        /// Counts the files that updateBaseItems visits. A file given as the item counts as one.
         /// </summary>
         void getChildrenCnt(ToolboxItemBase iToolboxItem)
         {
@@ -129,7 +128,7 @@ namespace sldtoolboxdata
                     }
                 }
             }
-            else
+            else if (iToolboxItem is ToolboxFile)
             {
                 _nChildCnt++;
             }

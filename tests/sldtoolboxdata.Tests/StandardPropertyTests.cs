@@ -54,10 +54,10 @@ namespace sldtoolboxdata.Tests
             return lib;
         }
 
-        private static CfgItemStandardProperties BoltsStandardProperty(ToolboxLibrary lib, StandardPropertyType type)
+        private static CfgItemStandardProperties BoltsStandardProperty(ToolboxLibrary lib, StandardPropertyType type, string subfolder = "")
         {
             ToolboxDirectory root = (ToolboxDirectory)lib.IToolboxDirectory;
-            ToolboxDirectory bolts = (ToolboxDirectory)lib.GetDirectory(root.FullPath + "ISO\\Bolts");
+            ToolboxDirectory bolts = (ToolboxDirectory)lib.GetDirectory(root.FullPath + "ISO\\Bolts" + subfolder);
             return bolts.getStandardPropertyInstance(type);
         }
 
@@ -96,6 +96,39 @@ namespace sldtoolboxdata.Tests
             CfgItemStandardProperties desc = BoltsStandardProperty(fresh, StandardPropertyType.DESC);
             Assert.True(desc.CfgTriStateEnabled);
             Assert.Equal("Hex bolt \"Standard\"", desc.CfgUserExpression);
+        }
+
+        [Fact]
+        public void AnEmptySubfolderLeavesTheFolderExpressionToItsFiles()
+        {
+            Directory.CreateDirectory(Path.Combine(_bolts, "Empty"));
+            ToolboxLibrary lib = Library();
+            BoltsStandardProperty(lib, StandardPropertyType.DESC).CfgUserExpression = "Hex bolt \"Standard\"";
+            SaveExpressions(lib);
+
+            ToolboxLibrary fresh = Library();
+            CfgItemStandardProperties desc = BoltsStandardProperty(fresh, StandardPropertyType.DESC);
+            Assert.Equal("Hex bolt \"Standard\"", desc.CfgUserExpression);
+            ToolboxFile a = (ToolboxFile)fresh.LoadByFileName(Path.Combine(_bolts, "a.sldprt"));
+            Assert.Equal(a.getStandardPropertyInstance(StandardPropertyType.DESC).CfgUserExprSample, desc.CfgUserExprSample);
+            Assert.Equal("Hex bolt ISO 4017", SolvedDescription(fresh, "b.sldprt"));
+        }
+
+        [Fact]
+        public void ASubfolderWithAnotherExpressionThanTheFilesBesideItMakesMultipleExpressions()
+        {
+            Directory.CreateDirectory(Path.Combine(_bolts, "Long"));
+            File.Copy(Path.Combine(_bolts, "a.sldprt"), Path.Combine(_bolts, "Long", "c.sldprt"));
+            ToolboxLibrary lib = Library();
+            BoltsStandardProperty(lib, StandardPropertyType.DESC).CfgUserExpression = "Hex bolt \"Standard\"";
+            SaveExpressions(lib);
+            lib = Library();
+            BoltsStandardProperty(lib, StandardPropertyType.DESC, "\\Long").CfgUserExpression = "Long \"Standard\"";
+            SaveExpressions(lib);
+
+            ToolboxLibrary fresh = Library();
+            Assert.Equal("Long \"Standard\"", BoltsStandardProperty(fresh, StandardPropertyType.DESC, "\\Long").CfgUserExpression);
+            Assert.Equal("Multiple expressions defined", BoltsStandardProperty(fresh, StandardPropertyType.DESC).CfgUserExpression);
         }
 
         [Fact]
