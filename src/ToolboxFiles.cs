@@ -106,11 +106,10 @@ namespace sldtoolboxdata
         /// <returns>IEnumerator</returns>
         public IEnumerator GetEnumerator()
         {
-            // Returns null, not an empty enumerator, when nothing was added; a foreach over an
-            // empty collection throws.
+            // Nothing added yet: an empty enumerator, so a foreach runs zero times.
             if (iToolboxFiles == null)
             {
-                return null;
+                return new List<ToolboxFile>().GetEnumerator();
             }
             else
             {

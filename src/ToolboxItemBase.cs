@@ -390,7 +390,7 @@ namespace sldtoolboxdata
         /// <summary>
         /// Cut moves the item; otherwise a clone is pasted. SavePath runs before the item leaves
         /// its old parent so the old location can be recorded. If ValidateNewChild rejects the
-        /// item, it stays removed from the old parent and is not added here.
+        /// item, it goes back to its old parent.
         /// </summary>
         public ToolboxItemBase PasteItem(ToolboxItemBase itemToPaste, string sFileSuffix, bool bCut)
         {
@@ -413,6 +413,10 @@ namespace sldtoolboxdata
                     {
                         itemToPaste.Dirty = ToolboxDirtyFlags.FolderMoved;
                     }
+                }
+                else
+                {
+                    itemToPaste.Parent.AddChild(itemToPaste);
                 }
                 return itemToPaste;
             }

@@ -73,6 +73,12 @@ namespace sldtoolboxdata.Tests
         }
 
         [Fact]
+        public void AFileListWithoutFilesEnumeratesNothing()
+        {
+            Assert.Empty(new ToolboxFiles());
+        }
+
+        [Fact]
         public void InitializeWithOutCheckNeedsTheIndexThatSaveIndexWrites()
         {
             ToolboxLibrary library = Initialize();
