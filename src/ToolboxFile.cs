@@ -332,10 +332,8 @@ namespace sldtoolboxdata
                     return eReturnFromCVCiAPI;
                 }
             }
-            // The load result is discarded, and this overload always reports eOk once the fetch
-            // step has passed.
             ErrorEnums eRet = Load(sPartFilename);
-            return ErrorEnums.eOk;
+            return eRet;
         }
 
         /// <summary>
@@ -3229,6 +3227,7 @@ namespace sldtoolboxdata
                     }
                     if (rdef is RuleDef && (rdef as RuleDef).DisplayType == RuleDisplayTypeEnum.Hidden)
                     {
+                        row++;
                         continue;
                     }
 
@@ -3530,7 +3529,7 @@ namespace sldtoolboxdata
                             iSetFilename(newpathfilename);
                             if (m_pdmDriver.Attached)
                             {
-                                m_pdmDriver.BeforeCopyDocumentNotify(Filename, newpathfilename, true);
+                                m_pdmDriver.AfterCopyDocumentNotify(Filename, newpathfilename, true);
                             }
                         }
                   }
@@ -3606,16 +3605,18 @@ namespace sldtoolboxdata
                                  (Dirty & ToolboxDirtyFlags.ApplySpecialLength) == ToolboxDirtyFlags.ApplySpecialLength
                                 )
                             {
-                                // The write result overwrites retErr, so an earlier failure from
-                                // iSaveProperties is lost when this write succeeds.
-                                retErr = storage.WriteDataset(ref iDataSet);
+                                // A failed write replaces an earlier failure from iSaveProperties;
+                                // a successful one keeps it.
+                                ErrorEnums eeWrite = storage.WriteDataset(ref iDataSet);
+                                if (eeWrite != ErrorEnums.eOk) { retErr = eeWrite; }
                             }
 
                             if ((Dirty & ToolboxDirtyFlags.CustomProperties) == ToolboxDirtyFlags.CustomProperties)
                             {
                                 // Custom properties are written separately from the dataset and
                                 // only when their own flag is set.
-                                retErr = storage.WriteCustomProperties(ref iCustomProperties);
+                                ErrorEnums eeWrite = storage.WriteCustomProperties(ref iCustomProperties);
+                                if (eeWrite != ErrorEnums.eOk) { retErr = eeWrite; }
                             }
                           
                             if (retErr != ErrorEnums.eOk)
@@ -3632,7 +3633,8 @@ namespace sldtoolboxdata
                             // through a separate Document Manager session after the storage block
                             // has closed. For a file created by CreateUserFile, this marks it as a
                             // library part.
-                            retErr = iSetIsToolboxFileProperty(true, Filename);
+                            ErrorEnums eeWrite = iSetIsToolboxFileProperty(true, Filename);
+                            if (eeWrite != ErrorEnums.eOk) { retErr = eeWrite; }
                         }
 
 

@@ -77,6 +77,7 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(ErrorEnums.eOk, file.Solver.SolveAllConfigs(null, null));
             Assert.Equal(9, file.CustomConfigNames.DefaultConfigNameList.Count);
             Assert.Contains("M6x1x20", file.CustomConfigNames.DefaultConfigNameList);
+            Assert.Equal(ErrorEnums.eFailedToFindFile, file.Load(_folder + "\\missing.sldprt", null, GetLatestOptions.eGetLatestThisLevel));
         }
 
         [Fact]
