@@ -224,7 +224,8 @@ namespace sldtoolboxdata
                         string fileName = (sub_tib as ToolboxFile).Filename;
                         if (File.Exists(fileName))
                         {
-                            result = iresetFileAttribute(fileName);
+                            ErrorEnums tempoResAdd = iresetFileAttribute(fileName);
+                            if (tempoResAdd != ErrorEnums.eOk) { result = tempoResAdd; }
                         }
 
                     }

@@ -131,10 +131,11 @@ namespace sldtoolboxdata
         public ToolboxDirectory(string sFolder, ToolboxDirectory parent)
         {
             Parent = parent as ToolboxDirectory;
-            // Parent is dereferenced before the null check below, so this constructor needs a
-            // non-null parent. The name is made unique among that parent's children before it is
-            // used.
-            sFolder = Parent.GetValidChildName(sFolder);
+            // A child's name is made unique among its parent's children before it is used.
+            if (Parent != null)
+            {
+                sFolder = Parent.GetValidChildName(sFolder);
+            }
             DirectoryInfo di = new DirectoryInfo(sFolder);
             if (parent == null)
             {
@@ -801,8 +802,8 @@ namespace sldtoolboxdata
         public bool HasADisabledChild()
         {
             // A directory whose Enabled is false counts as a disabled child. Enabled is derived
-            // from HasEnabledFiles, so a folder with no files below it also counts.
-            if (Enabled == false)
+            // from HasEnabledFiles; an empty folder is valid and enabled, as in TriStateEnabled.
+            if (Enabled == false && Children.Count != 0)
             {
                 return true;
             }
