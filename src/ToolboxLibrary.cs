@@ -1287,7 +1287,8 @@ namespace sldtoolboxdata
                 toolboxFolderItem.PasteItem(toolboxDestItem, string.Empty, true);
 
 
-                retVal = ErrorEnums.eOk;
+                // A refused item goes back to its old folder.
+                retVal = (toolboxDestItem.Parent == toolboxFolderItem) ? ErrorEnums.eOk : ErrorEnums.eErrorInvalidArgument;
             }
 
             return retVal;

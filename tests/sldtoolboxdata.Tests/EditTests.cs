@@ -177,7 +177,7 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(ErrorEnums.eOk, library.CutPasteToolboxItem(Item("ISO\\Washers"), Item("DIN")));
             Assert.Equal(ErrorEnums.eErrorInvalidArgument, library.CutPasteToolboxItem(Item("ISO\\Washers"), Item("ISO\\Nuts")));
             // a file takes no children: the cut item stays where it was
-            library.CutPasteToolboxItem(Item("DIN\\Washers\\washer.sldprt"), Item("DIN\\Bolts\\din 933.sldprt"));
+            Assert.Equal(ErrorEnums.eErrorInvalidArgument, library.CutPasteToolboxItem(Item("DIN\\Washers\\washer.sldprt"), Item("DIN\\Bolts\\din 933.sldprt")));
 
             AssertSaved(library, _name + " [DIN [Bolts (no enabled files) [din 933.sldprt: Hex Bolt DIN 933 (disabled)], "
                 + "Washers [hex bolt.sldprt: Hex Bolt ISO 4017, washer.sldprt: Plain Washer ISO 7089]], ISO (no enabled files) [Bolts (no enabled files) []]]");
