@@ -64,6 +64,7 @@ namespace sldtoolboxdata
 					iOpenDmDoc.CloseDoc();
 					ComObjectUtil.ReleaseComObject(iOpenDmDoc);
 					iOpenDmDoc = null;
+					iStgSwTboxGeneral = null;
 					}
 				}
 			catch(DataSetLoadException dlsex)
@@ -93,6 +94,7 @@ namespace sldtoolboxdata
 					iOpenDmDoc.CloseDoc();
 					ComObjectUtil.ReleaseComObject(iOpenDmDoc);
 					iOpenDmDoc = null;
+					iStgSwTboxGeneral = null;
 				}
 			}
 			catch (DataSetLoadException dlsex)
@@ -247,7 +249,6 @@ namespace sldtoolboxdata
 				}
 			} catch (System.Exception) {
 				tryIStream = true;
-				return ErrorEnums.eErrorFailedToOpenDocumentWithDocumentManager;
 				}
 		} else {
 		tryIStream = true;
@@ -313,12 +314,55 @@ namespace sldtoolboxdata
 				// attempt to read from the stream
 				MemoryStream ms = iReadMemoryStream(ref theStream);
 				System.Runtime.Serialization.Formatters.Binary.BinaryFormatter b = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				b.Binder = new StoredTypesBinder();
 			 	return b.Deserialize(ms);
 			}
 			catch (Exception exc)
 			{
 				iErrorMsg = exc.Message;
 				throw new DataSetLoadException(ErrorEnums.eExceptionCaught);
+			}
+		}
+
+		// The stored streams hold a DataSet or the custom property definitions: only their types
+		// (this assembly's, and the framework's listed below) are read back.
+		private sealed class StoredTypesBinder : System.Runtime.Serialization.SerializationBinder
+		{
+			private static readonly Type[] iFrameworkTypes = { typeof(DataSet), typeof(SerializationFormat), typeof(SchemaSerializationMode),
+				typeof(System.Collections.ObjectModel.ObservableCollection<>), typeof(System.Collections.Generic.List<>), typeof(Guid), typeof(Version) };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type theType = Type.GetType(typeName + ", " + assemblyName, true);
+				if (!iIsStoredType(theType))
+				{
+					throw new System.Runtime.Serialization.SerializationException(typeName);
+				}
+				return theType;
+			}
+
+			private static bool iIsStoredType(Type theType)
+			{
+				if (theType.IsArray)
+				{
+					return iIsStoredType(theType.GetElementType());
+				}
+				if (theType.IsGenericType)
+				{
+					foreach (Type theArg in theType.GetGenericArguments())
+					{
+						if (!iIsStoredType(theArg))
+						{
+							return false;
+						}
+					}
+					theType = theType.GetGenericTypeDefinition();
+				}
+				while (theType.IsNested)
+				{
+					theType = theType.DeclaringType;
+				}
+				return theType.IsPrimitive || theType == typeof(string) || theType.Assembly == typeof(ToolboxStorage).Assembly || Array.IndexOf(iFrameworkTypes, theType) >= 0;
 			}
 		}
 
@@ -334,8 +378,8 @@ namespace sldtoolboxdata
 					ms.Position = 0;
 					byte[] theBytesArray = ms.GetBuffer();
 					uint nWritten = 0;
-					theStream.Write(theBytesArray, theBytesArray.Length, new IntPtr(&nWritten));
-					if (nWritten == theBytesArray.Length)
+					theStream.Write(theBytesArray, (int)ms.Length, new IntPtr(&nWritten));
+					if (nWritten == ms.Length)
 					{
 						theStream.Commit(0);
 					}
@@ -761,6 +805,7 @@ namespace sldtoolboxdata
 			}
 			if (iOpenDmDoc != null)
 			{
+				iOpenDmDoc.CloseDoc();
 				ComObjectUtil.ReleaseComObject(iOpenDmDoc);
 			}
 			if (pDmDoc != null)
@@ -854,7 +899,7 @@ namespace sldtoolboxdata
 				}
 				else if (!isReadOnly && !bWritable)
 				{
-					File.SetAttributes(iFilename, FileAttributes.ReadOnly);
+					File.SetAttributes(iFilename, theAtts | FileAttributes.ReadOnly);
 				}
 
 				try {
