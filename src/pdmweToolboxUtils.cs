@@ -1130,9 +1130,9 @@ namespace sldtoolboxdata
                 //-------------------
                 batchGet.GetFiles((int)lExcludeParentWindow, null);
 
-                // A non-empty file list after the get is taken to mean a newer version was fetched
+                // The list of retrieved files (flag 2): non-empty means a newer version was fetched
                 // into the local copy.
-                IEdmSelectionList5 list = batchGet.GetFileList(1);
+                IEdmSelectionList5 list = batchGet.GetFileList(2);
                 if (list != null)
                 {
                     bGotNewFile = list.Count > 0;
@@ -1320,7 +1320,7 @@ namespace sldtoolboxdata
                 {
                     // Without saving, the check-out is undone and local changes are discarded in
                     // favour of the vault version.
-                    file.UndoLockFile(0, false);
+                    file.UndoLockFile(0, true);
                 }
 
                 return true;

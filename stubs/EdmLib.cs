@@ -17,9 +17,10 @@
 // A folder or file is in the vault once added (CreateFolderPath, AddFile, CopyFile, batch add).
 // A new file is locked (checked out) by the signed-in user, with no version yet. A check-in
 // (UnlockFile, batch unlock) stores the local file as one version more and unlocks it; UndoLockFile
-// unlocks and brings the latest version back. A get (batch get) copies the latest version into the
-// view where the local file is missing or differs, unless the signed-in user has it checked out;
-// with the lock flag (2) it checks the file out too. Deleting, renaming and moving act on the view
+// unlocks and, when asked, brings the latest version back. A get (batch get) copies the latest
+// version into the view where the local file is missing or differs, unless the signed-in user has
+// it checked out; with the lock flag (2) it checks the file out too. Its file list counts the files
+// it checked out (flag 1) and those it copied (flag 2). Deleting, renaming and moving act on the view
 // as well. Rights are all granted. Local files are never made read-only. Comments are not kept.
 // Failures throw COMException with the vault's HRESULTs (src's EdmErrorCode values).
 using System;
@@ -131,7 +132,7 @@ namespace EdmLib
         int CurrentVersion { get; }
         void Rename(int hParentWnd, string bsNewName, bool bFlag);
         void UnlockFile(int hParentWnd, string bsComment, int lFlags, object poCallback);
-        void UndoLockFile(int hParentWnd, bool bFlag);
+        void UndoLockFile(int hParentWnd, bool bGetLatestVersion);
         string GetLocalPath(int lFolderID);
     }
 
@@ -406,11 +407,11 @@ namespace EdmLib
             it.LockedBy = 0;
         }
 
-        internal void UndoLock(VaultStore s, VaultItem it)
+        internal void UndoLock(VaultStore s, VaultItem it, bool bGetLatest)
         {
             MustHoldLock(it);
             it.LockedBy = 0;
-            if (it.Version > 0)
+            if (bGetLatest && it.Version > 0)
             {
                 CopyOver(s.VersionPath(it, it.Version), s.LocalPath(it));
             }
@@ -838,10 +839,10 @@ namespace EdmLib
             s.Save();
         }
 
-        public void UndoLockFile(int hParentWnd, bool bFlag)
+        public void UndoLockFile(int hParentWnd, bool bGetLatestVersion)
         {
             VaultStore s = m_vault.Store();
-            m_vault.UndoLock(s, s.Get(m_nID, true));
+            m_vault.UndoLock(s, s.Get(m_nID, true), bGetLatestVersion);
             s.Save();
         }
 
@@ -914,8 +915,11 @@ namespace EdmLib
     internal class EdmBatchGet : EdmBatch, IEdmBatchGet
     {
         private const int mc_nLockFlag = 2;
+        private const int mc_nListLocked = 1;
+        private const int mc_nListRetrieved = 2;
         private bool m_bLock;
         private int m_nGot;
+        private int m_nLocked;
 
         public EdmBatchGet(EdmVault5Class vault) : base(vault)
         {
@@ -931,6 +935,7 @@ namespace EdmLib
         {
             VaultStore s = m_vault.Store();
             m_nGot = 0;
+            m_nLocked = 0;
             try
             {
                 foreach (int nID in m_tree)
@@ -938,6 +943,10 @@ namespace EdmLib
                     if (m_vault.GetLatest(s, s.Get(nID, true), m_bLock))
                     {
                         m_nGot++;
+                    }
+                    if (m_bLock)
+                    {
+                        m_nLocked++;
                     }
                 }
             }
@@ -947,10 +956,10 @@ namespace EdmLib
             }
         }
 
-        // The files that GetFiles copied into the view.
+        // The files that GetFiles checked out (flag 1) and those it copied into the view (flag 2).
         public IEdmSelectionList5 GetFileList(int lFlags)
         {
-            return new EdmSelectionList(m_nGot);
+            return new EdmSelectionList(((lFlags & mc_nListLocked) != 0 ? m_nLocked : 0) + ((lFlags & mc_nListRetrieved) != 0 ? m_nGot : 0));
         }
     }
 

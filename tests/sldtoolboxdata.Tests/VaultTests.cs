@@ -78,6 +78,20 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(2, VaultFile(_index).CurrentVersion);
         }
 
+        [Fact]
+        public void UndoCheckOutOfTheIndexBringsBackItsCheckedInVersion()
+        {
+            ToolboxLibrary library = NewLibrary();
+            Assert.Equal(ErrorEnums.eOk, library.Initialize(_toolbox));
+            byte[] checkedIn = File.ReadAllBytes(_index);
+
+            Assert.Equal(ErrorEnums.eOk, library.EpdmCheckOutIndexFile());
+            File.AppendAllText(_index, "local change");
+            Assert.Equal(ErrorEnums.eOk, library.EpdmUndoCheckOutIndexFile());
+            Assert.False(IsLocked(_index));
+            Assert.Equal(checkedIn, File.ReadAllBytes(_index));
+        }
+
         // A bolt in ISO\Bolts, added to the vault and checked in, then deleted from the view.
         private string BoltCheckedInAndDeletedFromTheView()
         {
