@@ -18,6 +18,8 @@ namespace sldtoolboxdata
         [PreserveSig]
         HRESULT ReadMultiple([In, MarshalAs(UnmanagedType.U4)] int cpspec, [In, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] PROPSPEC_S[] rgpspec, [Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] PROPVARIANT_S[] rgpropvar);
         [PreserveSig]
+        HRESULT WriteMultiple([In, MarshalAs(UnmanagedType.U4)] int cpspec, [In, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] PROPSPEC_S[] rgpspec, [In, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] PROPVARIANT_S[] rgpropvar, [In, MarshalAs(UnmanagedType.U4)] int propidNameFirst);
+        [PreserveSig]
         HRESULT DeleteMultiple([In, MarshalAs(UnmanagedType.U4)] int cpspec, [In, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] PROPSPEC_S[] rgpspec);
         /// <summary>
         /// Names come back as native string pointers in an IntPtr array, so the caller converts

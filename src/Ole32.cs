@@ -18,7 +18,7 @@ namespace sldtoolboxdata
 
         [DllImport("OLE32.DLL", EntryPoint = "StgOpenStorageEx")]
         internal static extern int StgOpenStorageEx(
-            string pwcsName,
+            [MarshalAs(UnmanagedType.LPWStr)] string pwcsName,
             [MarshalAs(UnmanagedType.U4)] STGM grfMode,
             [MarshalAs(UnmanagedType.U4)] STGFMT stgfmt,
             [MarshalAs(UnmanagedType.U4)] int grfAttrs,

@@ -99,7 +99,7 @@ namespace sldtoolboxdata
         /// <summary>
         /// Copies a storage object from one location to another without copying the top level storage object's elements contained by the source. However, storage objects contained by the source are recursively copied in their entirety. Any attempt to copy sibling storage objects from a source that has siblings other than those on the specified element path will fail.
         /// </summary>
-        STGMOVE_SHALLOWCOPY = 3,
+        STGMOVE_SHALLOWCOPY = 2,
     }
 
     /// <summary>
