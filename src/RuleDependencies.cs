@@ -10,11 +10,10 @@ namespace sldtoolboxdata
     /// </summary>
     public class RuleDependencies : IEnumerable
     {
-        private List<RuleDependency> _rule_dependencies;
+        private List<RuleDependency> _rule_dependencies = new List<RuleDependency>();
 
         /// <summary>
-        /// Input with no "]" leaves the list null, and GetFilter, IsValid and enumeration then
-        /// throw.
+        /// Input with no "]" leaves the list empty: no filter, and valid.
         /// </summary>
         public RuleDependencies(string sInput)
         {
@@ -475,10 +474,12 @@ namespace sldtoolboxdata
             string sItem = "";
             bool bInQuote = false;
             int nSquareFlag = 0;
+            int nCharPos = -1;
 
 
             foreach (char sChar in sDbInput)
             {
+                nCharPos++;
 
                 switch (sChar)
                 {
@@ -486,16 +487,19 @@ namespace sldtoolboxdata
                         sItem = sItem + sChar.ToString();
                         if (nSquareFlag == 0)
                         {
-                            // IndexOf finds the first "$" in the whole input, not the current one,
-                            // so only a conditional at the first "$" is detected.
-                            int nPos = sDbInput.IndexOf(sChar);
+                            // The four characters from this "$" tell whether a conditional starts here.
+                            int nPos = nCharPos;
                             if (sDbInput.Length > nPos + 3)
                             {
-                                // Substring's second argument is a length, so this needs at least
-                                // 2*nPos+3 characters; otherwise it throws.
-                                string sCheck = sDbInput.Substring(nPos, nPos + 3);
-                                if (sDbInput.Substring(nPos, nPos + 3).StartsWith("$IF$", StringComparison.CurrentCultureIgnoreCase))
+                                string sCheck = sDbInput.Substring(nPos, 4);
+                                if (sDbInput.Substring(nPos, 4).StartsWith("$IF$", StringComparison.OrdinalIgnoreCase))
                                 {
+                                    // Text before the conditional stays a segment of its own.
+                                    if (sItem.Length > 1)
+                                    {
+                                        AddSegment(SegmentType, sItem.Substring(0, sItem.Length - 1));
+                                        sItem = sChar.ToString();
+                                    }
                                     SegmentType = ValueSegmentType.Conditional;
                                 }
                             }
@@ -515,6 +519,7 @@ namespace sldtoolboxdata
                         bInQuote = true;
                         break;
                     case '}':
+                        bInQuote = false;
                         if (sItem != "")
                         {
                             AddSegment(SegmentType, sItem);

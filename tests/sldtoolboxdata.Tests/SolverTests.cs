@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using SolidWorks.Interop.swdocumentmgr;
 using sldtoolboxdata;
 using Xunit;
@@ -143,6 +145,25 @@ namespace sldtoolboxdata.Tests
             AssertSolve(solver, solver.Resolve(1, "M6"), "M6x1x20", "M6x1", "");
             AssertSolve(solver, solver.ResolveOnEdit(998, "edited"), "M6x1x20", "M6x1", "edited");
             Assert.Equal(ErrorEnums.eErrInputEmptyOrInvalid, solver.Resolve(3, ""));
+        }
+
+        [Fact]
+        public void RuleTextWithBracedValuesConditionalsAndAnUnclosedDependencySolves()
+        {
+            DataSet bolt = TestParts.BoltData();
+            DataTable config = bolt.Tables["config"];
+            config.Rows.Add(5, "Finish", "STRING_COMBO", false, "", false, "", "{zinc plated},{black oxide},{plain}", "", "", "", "", "");
+            config.Rows.Add(6, "Pitch", "HIDDEN", false, "", false, "", "$IF$<1>=M8:coarse|<1>=M10:fine$ENDIF$", "", "", "", "", "");
+            config.Rows.Add(7, "Thread", "HIDDEN", false, "", false, "", "<1> $IF$<1>=M8:coarse|<1>=M10:fine$ENDIF$", "", "", "", "", "");
+            config.Rows.Add(8, "Advance", "HIDDEN", false, "", false, "bolt_data_thrd", "{[advance]}", "[size=<1>", "", "", "", "");
+            TestParts.Write(_boltPath, _app, bolt, null);
+
+            ToolboxFile file = TestParts.Load(_boltPath, _app);
+            IToolboxSolver solver = file.ISolver;
+            AssertSolve(solver, solver.SolveForSizeAndLength("M8x1.25", 30, false, ""), "M8x1.25x30", "M8x1.25", "");
+            Assert.Equal(new[] { "zinc plated", "black oxide", "plain" }, file.Solver.GetRuleDef(5).Values);
+            Assert.Equal("coarse", file.Solver.GetRuleDefValue(6));
+            Assert.Equal("M8 coarse", file.Solver.GetRuleDefValue(7));
         }
 
         [Fact]
