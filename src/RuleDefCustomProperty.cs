@@ -128,8 +128,7 @@ namespace sldtoolboxdata
                 // Every type other than eChoiceList falls through to the edit value.
                 if (_custom_property_definition.Type == CustomPropertyType.eChoiceList)
                 {
-                    // Nothing is selected while the list has no values, or none equal to the
-                    // value last set.
+                    // Nothing is selected while the list has no values.
                     return _value_index < _prop_values.Count ? _prop_values[_value_index].Value : "";
                 }
                 return _edit_value;
@@ -144,7 +143,9 @@ namespace sldtoolboxdata
                     }
                     else if (_custom_property_definition.Type == CustomPropertyType.eChoiceList)
                     {
-                        // The first entry whose text equals the value becomes the selection.
+                        // The first entry whose text equals the value becomes the selection; a
+                        // value that is not in the list keeps the previous selection.
+                        int nPreviousIndex = _value_index;
                         _value_index = 0;
                         foreach (CustomPropertyValue val in _prop_values)
                         {
@@ -153,6 +154,10 @@ namespace sldtoolboxdata
                                 break;
                             }
                             _value_index++;
+                        }
+                        if (_value_index == _prop_values.Count)
+                        {
+                            _value_index = nPreviousIndex;
                         }
                     }
                 }
@@ -228,7 +233,7 @@ namespace sldtoolboxdata
             get 
             {
                 List<string> list = new List<string>();
-                if (_custom_property_definition.Type == CustomPropertyType.eInput)
+                if (_custom_property_definition != null && _custom_property_definition.Type == CustomPropertyType.eInput)
                 {
                     list.Add(_edit_value);
                 }
@@ -405,12 +410,12 @@ namespace sldtoolboxdata
 
         public string MaterialDB 
         {
-            get { return _custom_property_definition.Values[_value_index].MaterialDB; }
+            get { return _prop_values[_value_index].MaterialDB; }
         }
 
         public string MaterialName
         {
-            get { return _custom_property_definition.Values[_value_index].MaterialName; }
+            get { return _prop_values[_value_index].MaterialName; }
         }
 
         #endregion

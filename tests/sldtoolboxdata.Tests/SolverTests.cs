@@ -167,6 +167,32 @@ namespace sldtoolboxdata.Tests
         }
 
         [Fact]
+        public void AChoiceListOffersItsDefaultFirstAndKeepsItsChoiceForAValueNotOffered()
+        {
+            CustomPropertyDefinitions definitions = new CustomPropertyDefinitions();
+            CustomPropertyDefinition material = new CustomPropertyDefinition("Material", CustomPropertyType.eChoiceList, true, false, true, true, Guid.NewGuid());
+            material.AddCustomPropertyValue("Steel", "", "AISI 1020", "steel.sldmat", 1, 0);
+            material.AddCustomPropertyValue("Brass", "", "Brass", "copper.sldmat", 2, 1).Default = true;
+            material.AddCustomPropertyValue("Aluminium", "", "6061 Alloy", "aluminium.sldmat", 3, 2);
+            definitions.AddCustomProperty(material);
+            TestParts.Write(_boltPath, _app, TestParts.BoltData(), definitions);
+
+            ToolboxFile file = TestParts.Load(_boltPath, _app);
+            IToolboxSolver solver = file.ISolver;
+            RuleDefCustomProperty rule = (RuleDefCustomProperty)file.Solver.RulesList.FindByName("Material");
+            solver.SolveForSizeAndLength("M8x1.25", 30, false, "");
+            Assert.Equal(new[] { "Brass", "Steel", "Aluminium" }, rule.Values);
+            Assert.Equal("Brass", rule.MaterialName);
+            Assert.Equal(ErrorEnums.eOk, solver.Resolve(rule.RuleId, "Steel"));
+            Assert.Equal("AISI 1020", rule.MaterialName);
+            Assert.Equal("steel.sldmat", rule.MaterialDB);
+
+            Assert.Equal(ErrorEnums.eOk, solver.Resolve(rule.RuleId, "Copper"));
+            Assert.Equal("Steel", file.Solver.GetRuleDefValue(rule.RuleId));
+            Assert.Equal("AISI 1020", rule.MaterialName);
+        }
+
+        [Fact]
         public void TheSolveHoldsUiAndConfigurationElements()
         {
             IToolboxSolver solver = Bolt();
