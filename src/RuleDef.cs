@@ -461,11 +461,9 @@ namespace sldtoolboxdata
                         // Note _display_values hold DISPLAY values
                         if (value == _display_values[nIndex].DisplayValue)
                         {
-                            // Stores the entry's source row index, whereas Move*Value and
-                            // AtFirst/AtLastValue treat _datarow_index as a position in
-                            // _display_values. The two agree only while the entries are not
-                            // reordered by removing duplicates.
-                            _datarow_index = _display_values[nIndex].DataRowIndex;
+                            // A position in _display_values, as Move*Value and AtFirst/AtLastValue
+                            // read it; FieldValue finds the entry's source row from there.
+                            _datarow_index = nIndex;
                             bValueSet = true;
                             break;
                         }

@@ -411,9 +411,8 @@ namespace sldtoolboxdata
                                     this.iToolboxItem.ComponentType == ToolboxComponentType.StructuralSteel &&
                                     ((nLength - 0.0001) > 0))
                                 {
-                                    // Convert.ToString uses the current culture, while the reads
-                                    // above use en-US.
-                                    lengthParam.CurrentValue = Convert.ToString(nLength);
+                                    // Written with en-US formatting, as the reads above expect.
+                                    lengthParam.CurrentValue = Convert.ToString(nLength, ci);
                                     break;
                                 }
                                 else
@@ -435,7 +434,7 @@ namespace sldtoolboxdata
                                     lengthParam.HasMultipleValues == false &&
                                     this.iToolboxItem.ComponentType == ToolboxComponentType.StructuralSteel)
                                 {
-                                    lengthParam.CurrentValue = Convert.ToString(nLength);
+                                    lengthParam.CurrentValue = Convert.ToString(nLength, ci);
                                     break;
                                 }
                                 else
@@ -616,9 +615,11 @@ namespace sldtoolboxdata
                                 return ErrorEnums.eOk;
                         }
                     }
-                    else if (nCount == 0 && nComparingDiameter >= nDiameter)
+                    else if (nCount == 0 && nComparingDiameter >= nDiameter &&
+                        (bInclusiveCompare || !(Math.Abs(nComparingDiameter - nDiameter) < 0.0001)))
                     {
-                        // default must be greater, we need to find a smaller value besides the default.
+                        // default must be greater, we need to find a smaller value besides the default;
+                        // a first value equal to it goes on to the match below unless >= is in force.
                         return ErrorEnums.eSizeNotFoundForDiameter;
                     }
                     else

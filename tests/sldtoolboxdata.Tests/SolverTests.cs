@@ -100,6 +100,40 @@ namespace sldtoolboxdata.Tests
         }
 
         [Fact]
+        public void ALengthResolvedAmongRowsOfTheSameLengthIsSearchedFromItsPlace()
+        {
+            DataSet bolt = TestParts.BoltData();
+            bolt.Tables["bolt_length"].Rows.Add("M8", "30", true);
+            TestParts.Write(_boltPath, _app, bolt, null);
+
+            IToolboxSolver solver = Bolt();
+            solver.SolveForSizeAndLength("M8x1.25", 30, false, "");
+            AssertSolve(solver, solver.Resolve(3, "40"), "M8x1.25x40", "M8x1.25", "");
+            AssertSolve(solver, solver.SolveForLength(20, false, ""), "M8x1.25x20", "M8x1.25", "");
+        }
+
+        [Fact]
+        public void AStructuralSteelLengthIsWrittenWithADecimalPointUnderAnyCulture()
+        {
+            DataSet steel = TestParts.BoltData();
+            TestParts.SetProperty(steel, "TBOX_ComponentType", ((int)ToolboxComponentType.StructuralSteel).ToString());
+            steel.Tables["config"].Select("Grid_Item_Number = 3")[0]["Grid_Item_Type"] = "EDIT";
+            TestParts.Write(_boltPath, _app, steel, null);
+
+            IToolboxSolver solver = Bolt();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                AssertSolve(solver, solver.SolveForSizeAndLength("M8x1.25", 12.5, false, ""), "M8x1.25x12.5", "M8x1.25", "");
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void SolveForDiameterSearchesTheInsideOrOutsideDiameter()
         {
             IToolboxSolver washer = Washer();
