@@ -16,6 +16,11 @@ namespace sldtoolboxdata
         private Dictionary<string, string> iGridValues;
 
         /// <summary>
+        /// The separator the input used, which GridValuesString joins with again.
+        /// </summary>
+        private char iItemDivider;
+
+        /// <summary>
         /// Default constructor, parses the Grid value coming from the Solidworks Property Manager.
         /// </summary>
         /// <param name="sInput"></param>
@@ -32,6 +37,7 @@ namespace sldtoolboxdata
             {
                 cItemDivider = sItemDivider[0]; // char handling for delimited string
             }
+            iItemDivider = cItemDivider;
 
             // Throws if sInput is null. An empty string gives one empty item, which has no '=' and
             // is skipped.
@@ -69,13 +75,13 @@ namespace sldtoolboxdata
             get
             {
                 string sGridValues = string.Empty;
-                // Always joins with '^', even when the input used the code 30 separator. A value
-                // containing '^' therefore does not survive a round trip through the constructor.
+                // Joins with the input's separator, so a value containing '^' in a string that
+                // used the code 30 separator survives a round trip through the constructor.
                 foreach (KeyValuePair<string, string> pair in iGridValues)
                 {
                     if (!string.IsNullOrEmpty(sGridValues))
                     {
-                        sGridValues += "^";
+                        sGridValues += iItemDivider;
                     }
                     sGridValues += pair.Key + "=" + pair.Value;
                 }

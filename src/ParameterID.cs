@@ -34,7 +34,8 @@ namespace sldtoolboxdata
                 string[] idType = iInputString.Split(',');
                 if (idType != null)
                 {
-                    iTypes = new List<ParameterType>();
+                    // Filled aside and kept only once every entry has parsed.
+                    List<ParameterType> types = new List<ParameterType>();
                     foreach (string sItem in idType)
                     {
                         if (!string.IsNullOrEmpty(sItem))
@@ -49,12 +50,13 @@ namespace sldtoolboxdata
                             {
                                 if (nItem == (int)parmType)
                                 {
-                                    iTypes.Add(parmType);
+                                    types.Add(parmType);
                                     break;
                                 }
                             }
                         }
                     }
+                    iTypes = types;
                 }
             }
         }

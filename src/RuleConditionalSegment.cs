@@ -10,11 +10,11 @@ namespace sldtoolboxdata
         /// <param name="sInput">Segment string to parse</param>
         public RuleConditionalSegment(string sInput)
         {
-            // A segment has the form "condition:value". Input without ':' throws on work[1], and
-            // anything after a second ':' is dropped.
-            string[] work = sInput.Split(':');
+            // A segment has the form "condition:value". Input without ':' throws on work[1]; the
+            // value runs to the end, further ':' included, and is trimmed like the condition.
+            string[] work = sInput.Split(new char[] { ':' }, 2);
             string sCondition = work[0].Trim();
-            _value = work[1];
+            _value = work[1].Trim();
 
             // Only '=' comparisons are recognised. Any other condition stays Error and never
             // evaluates to true.

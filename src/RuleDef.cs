@@ -865,7 +865,7 @@ namespace sldtoolboxdata
                 }
                 // "SUPPRESSION" and "$CfgProperty$" are reserved values matched regardless of
                 // case. Any other non-empty value is treated as a dimension name.
-                if (_model_dimension.Equals("SUPPRESSION", StringComparison.CurrentCultureIgnoreCase))
+                if (_model_dimension.Equals("SUPPRESSION", StringComparison.OrdinalIgnoreCase))
                 {
                     return ModelFeatureType.eSuppression;
                 }

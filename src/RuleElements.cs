@@ -33,7 +33,8 @@ namespace sldtoolboxdata
         [DispId(-4)]
         public IEnumerator GetEnumerator()
         {
-            // Throws if no element was ever added, because the list is still null.
+            // An empty list when no element was ever added.
+            if (iRuleElements == null) iRuleElements = new List<RuleElement>();
             return (IEnumerator)iRuleElements.GetEnumerator();
         }
 

@@ -158,7 +158,7 @@ namespace sldtoolboxdata
         {
             // A user part number counts as DIN when it has "_DIN_" after a first underscore that
             // is not at index 0.
-            if (string.Compare(tf.StandardName, "din", true) == 0) return true;
+            if (string.Compare(tf.StandardName, "din", StringComparison.OrdinalIgnoreCase) == 0) return true;
 
             if (tf.PartNumberID.StartsWith("user", StringComparison.CurrentCultureIgnoreCase))
             {
@@ -175,7 +175,7 @@ namespace sldtoolboxdata
         public static bool IsISStandard(ToolboxFile tf)
         {
             // The title must match exactly, whichever way the standard test passes.
-            if (tf.StandardName.ToLower() == "is" || tf.PartNumberID.Contains("IS_WASHERS_SLW3063_PN"))
+            if (tf.StandardName.ToLowerInvariant() == "is" || tf.PartNumberID.Contains("IS_WASHERS_SLW3063_PN"))
             {
                 if (tf.Title == "Spring Lock Washer IS 3063")
                 {
@@ -225,8 +225,8 @@ namespace sldtoolboxdata
         /// <returns>true if PEM Standard, false otherwise.</returns>
         public static bool IsPEMStandard(ToolboxFile tf)
         {
-            if (string.Compare(tf.StandardName, "pem inch", true) == 0 ||
-                string.Compare(tf.StandardName, "pem metric", true) == 0) return true;
+            if (string.Compare(tf.StandardName, "pem inch", StringComparison.OrdinalIgnoreCase) == 0 ||
+                string.Compare(tf.StandardName, "pem metric", StringComparison.OrdinalIgnoreCase) == 0) return true;
 
             if (tf.PartNumberID.StartsWith("user", StringComparison.CurrentCultureIgnoreCase))
             {
