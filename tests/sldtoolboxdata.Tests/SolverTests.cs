@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using SolidWorks.Interop.swdocumentmgr;
 using sldtoolboxdata;
 using Xunit;
@@ -98,6 +100,40 @@ namespace sldtoolboxdata.Tests
         }
 
         [Fact]
+        public void ALengthResolvedAmongRowsOfTheSameLengthIsSearchedFromItsPlace()
+        {
+            DataSet bolt = TestParts.BoltData();
+            bolt.Tables["bolt_length"].Rows.Add("M8", "30", true);
+            TestParts.Write(_boltPath, _app, bolt, null);
+
+            IToolboxSolver solver = Bolt();
+            solver.SolveForSizeAndLength("M8x1.25", 30, false, "");
+            AssertSolve(solver, solver.Resolve(3, "40"), "M8x1.25x40", "M8x1.25", "");
+            AssertSolve(solver, solver.SolveForLength(20, false, ""), "M8x1.25x20", "M8x1.25", "");
+        }
+
+        [Fact]
+        public void AStructuralSteelLengthIsWrittenWithADecimalPointUnderAnyCulture()
+        {
+            DataSet steel = TestParts.BoltData();
+            TestParts.SetProperty(steel, "TBOX_ComponentType", ((int)ToolboxComponentType.StructuralSteel).ToString());
+            steel.Tables["config"].Select("Grid_Item_Number = 3")[0]["Grid_Item_Type"] = "EDIT";
+            TestParts.Write(_boltPath, _app, steel, null);
+
+            IToolboxSolver solver = Bolt();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                AssertSolve(solver, solver.SolveForSizeAndLength("M8x1.25", 12.5, false, ""), "M8x1.25x12.5", "M8x1.25", "");
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void SolveForDiameterSearchesTheInsideOrOutsideDiameter()
         {
             IToolboxSolver washer = Washer();
@@ -143,6 +179,51 @@ namespace sldtoolboxdata.Tests
             AssertSolve(solver, solver.Resolve(1, "M6"), "M6x1x20", "M6x1", "");
             AssertSolve(solver, solver.ResolveOnEdit(998, "edited"), "M6x1x20", "M6x1", "edited");
             Assert.Equal(ErrorEnums.eErrInputEmptyOrInvalid, solver.Resolve(3, ""));
+        }
+
+        [Fact]
+        public void RuleTextWithBracedValuesConditionalsAndAnUnclosedDependencySolves()
+        {
+            DataSet bolt = TestParts.BoltData();
+            DataTable config = bolt.Tables["config"];
+            config.Rows.Add(5, "Finish", "STRING_COMBO", false, "", false, "", "{zinc plated},{black oxide},{plain}", "", "", "", "", "");
+            config.Rows.Add(6, "Pitch", "HIDDEN", false, "", false, "", "$IF$<1>=M8:coarse|<1>=M10:fine$ENDIF$", "", "", "", "", "");
+            config.Rows.Add(7, "Thread", "HIDDEN", false, "", false, "", "<1> $IF$<1>=M8:coarse|<1>=M10:fine$ENDIF$", "", "", "", "", "");
+            config.Rows.Add(8, "Advance", "HIDDEN", false, "", false, "bolt_data_thrd", "{[advance]}", "[size=<1>", "", "", "", "");
+            TestParts.Write(_boltPath, _app, bolt, null);
+
+            ToolboxFile file = TestParts.Load(_boltPath, _app);
+            IToolboxSolver solver = file.ISolver;
+            AssertSolve(solver, solver.SolveForSizeAndLength("M8x1.25", 30, false, ""), "M8x1.25x30", "M8x1.25", "");
+            Assert.Equal(new[] { "zinc plated", "black oxide", "plain" }, file.Solver.GetRuleDef(5).Values);
+            Assert.Equal("coarse", file.Solver.GetRuleDefValue(6));
+            Assert.Equal("M8 coarse", file.Solver.GetRuleDefValue(7));
+        }
+
+        [Fact]
+        public void AChoiceListOffersItsDefaultFirstAndKeepsItsChoiceForAValueNotOffered()
+        {
+            CustomPropertyDefinitions definitions = new CustomPropertyDefinitions();
+            CustomPropertyDefinition material = new CustomPropertyDefinition("Material", CustomPropertyType.eChoiceList, true, false, true, true, Guid.NewGuid());
+            material.AddCustomPropertyValue("Steel", "", "AISI 1020", "steel.sldmat", 1, 0);
+            material.AddCustomPropertyValue("Brass", "", "Brass", "copper.sldmat", 2, 1).Default = true;
+            material.AddCustomPropertyValue("Aluminium", "", "6061 Alloy", "aluminium.sldmat", 3, 2);
+            definitions.AddCustomProperty(material);
+            TestParts.Write(_boltPath, _app, TestParts.BoltData(), definitions);
+
+            ToolboxFile file = TestParts.Load(_boltPath, _app);
+            IToolboxSolver solver = file.ISolver;
+            RuleDefCustomProperty rule = (RuleDefCustomProperty)file.Solver.RulesList.FindByName("Material");
+            solver.SolveForSizeAndLength("M8x1.25", 30, false, "");
+            Assert.Equal(new[] { "Brass", "Steel", "Aluminium" }, rule.Values);
+            Assert.Equal("Brass", rule.MaterialName);
+            Assert.Equal(ErrorEnums.eOk, solver.Resolve(rule.RuleId, "Steel"));
+            Assert.Equal("AISI 1020", rule.MaterialName);
+            Assert.Equal("steel.sldmat", rule.MaterialDB);
+
+            Assert.Equal(ErrorEnums.eOk, solver.Resolve(rule.RuleId, "Copper"));
+            Assert.Equal("Steel", file.Solver.GetRuleDefValue(rule.RuleId));
+            Assert.Equal("AISI 1020", rule.MaterialName);
         }
 
         [Fact]
