@@ -36,11 +36,11 @@ namespace sldtoolboxdata
         string _identity_field_name;
 
         /// <summary>
-        /// Static, so one identity command is shared by every recordset. The last editable Open
-        /// replaces it, and closing any recordset disposes it.
+        /// Each editable recordset holds its own identity command, made by its Open and disposed
+        /// by its Close.
         /// </summary>
-        static OleDbCommand _cmdGetIdentity;
-        static SQLiteCommand _sqlitecmdGetIdentity;
+        OleDbCommand _cmdGetIdentity;
+        SQLiteCommand _sqlitecmdGetIdentity;
 
         #region Constructor
 
@@ -106,7 +106,7 @@ namespace sldtoolboxdata
         /// <summary>
         /// In read-only mode the first row is read at once, so the getters work straight after Open
         /// and IsEOF is already true for an empty result. In editable mode the whole result is
-        /// filled into _rs and _rowcount is fixed at that moment.
+        /// filled into _rs and _rowcount is set at that moment; AddNew counts its row.
         /// </summary>
         private bool OpenAccess(string sqlQuery, bool bReadonly)
         {
@@ -188,7 +188,7 @@ namespace sldtoolboxdata
 
                     // Same flow as OpenAccess, on the SQLite connection.
                     _sqlitecmdGetIdentity = new SQLiteCommand();
-                    _sqlitecmdGetIdentity.CommandText = "SELECT @@IDENTITY";
+                    _sqlitecmdGetIdentity.CommandText = "SELECT last_insert_rowid()";
                     _sqlitecmdGetIdentity.Connection = _db.DbSQLiteConn;
 
                     _sqliteadapter = new SQLiteDataAdapter(sqlQuery, _db.DbSQLiteConn);
@@ -748,6 +748,7 @@ namespace sldtoolboxdata
             }
 
             _currentrow = 0;
+            _iseof = (_rowcount == 0);
         }
 
         //Move to the next record
@@ -766,7 +767,7 @@ namespace sldtoolboxdata
             }
             else
             {
-                // EOF is reached when the index equals _rowcount, the count taken at Open.
+                // EOF is reached when the index equals _rowcount, the count taken at Open or AddNew.
                 _iseof = (++_currentrow == _rowcount);
             }
         }
@@ -821,6 +822,7 @@ namespace sldtoolboxdata
             // The new row becomes current, and its fields stay DBNull until set.
             _rs.Rows.Add(_rs.NewRow());
             _currentrow = _rs.Rows.Count - 1;
+            _rowcount = _rs.Rows.Count;
             _edit_mode = RsEditMode.eAddNew;
         }
 

@@ -108,6 +108,30 @@ namespace sldtoolboxdata.Tests
             Assert.Equal(2, Count("select count(*) from [standards]"));
         }
 
+        /// <summary>The editable recordset a copy adds its standard through.</summary>
+        [Fact]
+        public void ARowAddedToAnEditableRecordsetGetsItsKeyAndTheRecordsetRewinds()
+        {
+            using (DbRecordset rs = new DbRecordset(AppUtils.Database))
+            using (DbRecordset other = new DbRecordset(AppUtils.Database))
+            {
+                Assert.True(rs.Open("Select * from standards order by [name]", false));
+                Assert.True(other.Open("Select * from TM_CATEGORIES", false));
+                other.Close();
+
+                rs.AddNew();
+                rs.SetFieldValue("Name", "Added Std");
+                Assert.True(rs.Update());
+                Assert.Equal(Count("select [key] from [standards] where [Name]='Added Std'"), rs.GetFieldValueInt("key"));
+                rs.MoveNext();
+                Assert.True(rs.IsEOF());
+
+                rs.MoveFirst();
+                Assert.False(rs.IsEOF());
+                Assert.Equal(Standard, rs.GetFieldValue("Name"));
+            }
+        }
+
         [Fact]
         public void ADeletedStandardLosesItsTablesAndPartFolder()
         {
