@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.SQLite;
+using System.Text.RegularExpressions;
 
 #endregion
 namespace sldtoolboxdata
@@ -37,15 +38,15 @@ namespace sldtoolboxdata
 
 			try
 			{
-				// The query lists [Enabled] first and then every column again, so the filled table
-				// carries Enabled at column 0 ahead of the table's own columns.
-				string qry = "Select [Enabled], * from [" + iTableName + "]";
+				// Every column once, so a table without Enabled loads and the update command writes
+				// each column once.
+				string qry = "Select * from [" + iTableName + "]";
 				if (!string.IsNullOrEmpty(iOrderBy))
 				{
 					// A single sort field is normalized; a comma list is passed through unchanged.
 					if (!iOrderBy.Contains(","))
 					{
-						if (iOrderBy.StartsWith("val", true, CultureInfo.CurrentCulture))
+						if (Regex.IsMatch(iOrderBy, @"^val\s*[(\[]", RegexOptions.IgnoreCase))
 							qry += " order by " + iOrderBy;
 						else if (iOrderBy.StartsWith("CDBL", true, CultureInfo.CurrentCulture))
 						{
@@ -63,15 +64,10 @@ namespace sldtoolboxdata
 				}
                 if (iDatabase.IsSQLite)
                 {
-                    // SQLite has no val, cdbl or cint, so their names are blanked and the order by
-                    // sorts on the bare field. The replace is plain text and also hits these
-                    // letters inside any table or field name.
-                    qry = qry.Replace("cdbl", " ");
-					qry = qry.Replace("val", " ");
-					qry = qry.Replace("CDBL", " ");
-					qry = qry.Replace("VAL", " ");
-                    qry = qry.Replace("cint", " ");
-					qry = qry.Replace("CINT", " ");
+                    // SQLite has no val, cdbl or cint, so their names are blanked where they are
+                    // called and the order by sorts on the bare field; table and field names keep
+                    // these letters.
+                    qry = Regex.Replace(qry, @"\b(cdbl|val|cint)(?=\s*[(\[])", " ", RegexOptions.IgnoreCase);
 
 					iSQLiteAdapter = new SQLiteDataAdapter(qry, iDatabase.DbSQLiteConn);
                     iSQLiteCmdBuilder = new SQLiteCommandBuilder(iSQLiteAdapter);

@@ -261,8 +261,8 @@ namespace sldtoolboxdata
         public static string FormatFieldName(string sInput)
         {
             sInput = sInput.Trim();
-            // The match ignores case, so "VALUE" or "validity" is also returned without brackets.
-            if (sInput.StartsWith("val", true, System.Globalization.CultureInfo.CurrentCulture))
+            // The match ignores case; a name such as "Value" or "Valve Size" gets brackets.
+            if (System.Text.RegularExpressions.Regex.IsMatch(sInput, @"^val\s*[(\[]", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
             {
                 return sInput;
             }

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using ClosedXML.Excel;
+using Microsoft.Win32;
 using sldtoolboxdata;
 using Xunit;
 
@@ -106,6 +109,31 @@ namespace sldtoolboxdata.Tests
 
             Assert.Equal(ErrorEnums.eExceptionCaught, library.CopyHoleWizardStandard(Standard, "copied std"));
             Assert.Equal(2, Count("select count(*) from [standards]"));
+        }
+
+        /// <summary>The export reads an item's tables as the hole wizard loads them.</summary>
+        [Fact]
+        public void AnItemsTablesLoadWhateverTheirColumnsAreNamed()
+        {
+            _db.Execute("alter table [TM_data_thrd] drop column [Enabled]; alter table [TM_data_tap] rename column [ThreadDepth] to [Value Interval]; update [TM_SCREWS] set [DataTableSortField]='Value Interval' where [ID]='TM_TAP'");
+            bool bExcelKeyCreated = Registry.ClassesRoot.OpenSubKey("Excel.Application") == null;
+            Registry.ClassesRoot.CreateSubKey("Excel.Application").Close();
+            try
+            {
+                Assert.Equal(ErrorEnums.eOk, new ToolboxLibrary().ApiExportHoleWizardItem(Tapped, _db.DataFolder));
+            }
+            finally
+            {
+                if (bExcelKeyCreated)
+                    Registry.ClassesRoot.DeleteSubKeyTree("Excel.Application", false);
+            }
+
+            using (XLWorkbook workbook = new XLWorkbook(Path.Combine(_db.DataFolder, Tapped.Replace("\\", "_") + ".xlsx")))
+            {
+                Assert.Equal(new[] { "Sizes", "Thread Data" }, workbook.Worksheets.Select(s => s.Name));
+                Assert.Equal("Value Interval", workbook.Worksheet("Sizes").Cell("E1").GetString());
+                Assert.Equal(4, workbook.Worksheet("Thread Data").LastRowUsed().RowNumber());
+            }
         }
 
         /// <summary>The editable recordset a copy adds its standard through.</summary>
