@@ -111,8 +111,10 @@ namespace sldtoolboxdata
 							Directory.Delete(sStandardFolder, true);
 						}
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						sErrMsg = ex.Message;
+						AppUtils.ToolboxSettings.SmartFasteners = null;
 						return false;
 					}
 				}
@@ -322,9 +324,11 @@ namespace sldtoolboxdata
 												// The part file name is the new standard name
 												// wrapped around the middle of the old file name.
 												// The old base name is cut from the front, and the
-												// prefix length plus 7 from the end, which assumes
-												// the old name is long enough.
-												string sProcessedFilename = string.Format("{0}{1}_{2}.sldprt", sNewStandardName, oRs.Filename.Substring(sBaseStdBaseFileName.Length, oRs.Filename.Length - sBaseStdBaseFileName.Length - sSourcePrefix.Length - 7), sNewStandardName);
+												// prefix length plus 7 from the end; a shorter old
+												// name leaves it empty.
+												string sProcessedFilename = string.Empty;
+												if (oRs.Filename.Length >= sBaseStdBaseFileName.Length + sSourcePrefix.Length + 7)
+													sProcessedFilename = string.Format("{0}{1}_{2}.sldprt", sNewStandardName, oRs.Filename.Substring(sBaseStdBaseFileName.Length, oRs.Filename.Length - sBaseStdBaseFileName.Length - sSourcePrefix.Length - 7), sNewStandardName);
 												string sNewPartNumberID = string.Empty;
 												AppUtils.ToolboxLibrary.CopyFileTo(sPartNumberID, sBaseStdBaseFileName, sNewStandardName, ref sNewPartNumberID);
 												oRs.PartNumberID = sNewPartNumberID;

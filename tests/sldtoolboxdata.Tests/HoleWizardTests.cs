@@ -96,6 +96,8 @@ namespace sldtoolboxdata.Tests
         public void ACopiedStandardHasTablesOfItsOwn()
         {
             ToolboxLibrary library = LibraryWithFolders(Standard, "Copied Std");
+            // A part file name shorter than the standard's name and prefix does not stop the copy.
+            _db.Execute("update [TM_SCREWS] set [Filename]='Tapped Hole.sldprt' where [ID]='TM_TAP'");
 
             Assert.Equal(ErrorEnums.eOk, library.CopyHoleWizardStandard(Standard, "Copied Std"));
             Assert.Equal(ErrorEnums.eOk, library.SetEnabledForHoleWizardItem(@"Copied Std\Tapped Holes\Tapped Hole", false));
