@@ -6,8 +6,8 @@ using System.Data.OleDb;
 namespace sldtoolboxdata
 {
     /// <summary>
-    /// Builds the column list for one table from SQLite or OLE DB schema metadata. Any exception is
-    /// caught, so Fields then holds only the columns added before the failure, possibly none.
+    /// Builds the column list for one table from SQLite or OLE DB schema metadata. A failure to
+    /// read the schema reaches the caller as its exception.
     /// </summary>
     class AccessTableSchema
     {
@@ -86,7 +86,7 @@ namespace sldtoolboxdata
                     {
                         FieldType eType = FieldType.Text;
                         // DATA_TYPE is unboxed as int and COLUMN_FLAGS as long. If either holds
-                        // another boxed type, the cast throws and the catch ends the whole read.
+                        // another boxed type, the cast throws and the whole read fails.
                         // Both values of each pair must match; otherwise the row falls through to
                         // the type switch.
                         if ((int)cRow["DATA_TYPE"] == 3 && (long)cRow["COLUMN_FLAGS"] == 90) //auto
@@ -118,7 +118,8 @@ namespace sldtoolboxdata
                         string firstPassColumnName = cRow["COLUMN_NAME"].ToString();
                         FieldDefinition fieldDef = new FieldDefinition(firstPassColumnName, eType);
 
-                        if (eType == FieldType.Text)
+                        // Date, currency and other types left as Text have no maximum length.
+                        if (eType == FieldType.Text && cRow["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value)
                         {
                             fieldDef.FieldSize = Convert.ToInt32(cRow["CHARACTER_MAXIMUM_LENGTH"]);
                         }
@@ -160,7 +161,7 @@ namespace sldtoolboxdata
             }
             catch (System.Exception)
             {
-
+                throw;
             }
         }
 
