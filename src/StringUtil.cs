@@ -138,13 +138,13 @@ namespace sldtoolboxdata
 
             // Scans from the end, stopping after the last separator, so i becomes the directory
             // length. Only dots after that separator are seen. last_dot holds the 1-based position
-            // of the leftmost such dot, because each earlier dot overwrites it.
+            // of the rightmost such dot, the first one met.
             while (i > 0)
             {
                 char c = path[i - 1];
 
                 // we need to use later
-                if (c == '.')
+                if (c == '.' && last_dot == -1)
                     last_dot = i;
 
                 // player backwards until we find something as we should find ...
@@ -160,7 +160,7 @@ namespace sldtoolboxdata
             // extension is a special case ... it might be missing
             if (last_dot > 0)
             {
-                // For "C:\d\a.b.c", i is 5 and last_dot is 7, so ext is ".b.c" and name is "a". A
+                // For "C:\d\a.b.c", i is 5 and last_dot is 9, so ext is ".c" and name is "a.b". A
                 // name such as ".cfg" gives an empty name.
                 ext = path.Substring(last_dot - 1);
 
@@ -200,11 +200,6 @@ namespace sldtoolboxdata
                 sFormattedSettings = sFormattedSettings.Replace(
                   '^', '\u001E');
             }
-
-            // Converting to the database form leaves the part-number markers as they are; only the
-            // readable direction also converts them.
-            if (!bConvertToReadable)
-                return sFormattedSettings;
 
             return FormatPartNumSettings(sFormattedSettings, bConvertToReadable);
         }
