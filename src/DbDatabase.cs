@@ -250,7 +250,7 @@ namespace sldtoolboxdata
             try
             {
                 // open a new database
-                _db_conn = new OleDbConnection(_connection_string);
+                _db_conn = new OleDbConnection(_connection_string + (bReadOnly ? "; Mode=Read" : ""));
                 _db_conn.Open();
                 return true;
             }
@@ -274,7 +274,7 @@ namespace sldtoolboxdata
             try
             {
                 // open a new database
-                _db_sqliteconn = new SQLiteConnection(_connection_sqlitestring);
+                _db_sqliteconn = new SQLiteConnection(_connection_sqlitestring + (bReadOnly ? "Read Only=True;" : ""));
                 _db_sqliteconn.Open();
                 return true;
             }
