@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using ClosedXML.Excel;
+using Microsoft.Win32;
 using sldtoolboxdata;
 using Xunit;
 
@@ -93,6 +96,8 @@ namespace sldtoolboxdata.Tests
         public void ACopiedStandardHasTablesOfItsOwn()
         {
             ToolboxLibrary library = LibraryWithFolders(Standard, "Copied Std");
+            // A part file name shorter than the standard's name and prefix does not stop the copy.
+            _db.Execute("update [TM_SCREWS] set [Filename]='Tapped Hole.sldprt' where [ID]='TM_TAP'");
 
             Assert.Equal(ErrorEnums.eOk, library.CopyHoleWizardStandard(Standard, "Copied Std"));
             Assert.Equal(ErrorEnums.eOk, library.SetEnabledForHoleWizardItem(@"Copied Std\Tapped Holes\Tapped Hole", false));
@@ -106,6 +111,55 @@ namespace sldtoolboxdata.Tests
 
             Assert.Equal(ErrorEnums.eExceptionCaught, library.CopyHoleWizardStandard(Standard, "copied std"));
             Assert.Equal(2, Count("select count(*) from [standards]"));
+        }
+
+        /// <summary>The export reads an item's tables as the hole wizard loads them.</summary>
+        [Fact]
+        public void AnItemsTablesLoadWhateverTheirColumnsAreNamed()
+        {
+            _db.Execute("alter table [TM_data_thrd] drop column [Enabled]; alter table [TM_data_tap] rename column [ThreadDepth] to [Value Interval]; update [TM_SCREWS] set [DataTableSortField]='Value Interval' where [ID]='TM_TAP'");
+            bool bExcelKeyCreated = Registry.ClassesRoot.OpenSubKey("Excel.Application") == null;
+            Registry.ClassesRoot.CreateSubKey("Excel.Application").Close();
+            try
+            {
+                Assert.Equal(ErrorEnums.eOk, new ToolboxLibrary().ApiExportHoleWizardItem(Tapped, _db.DataFolder));
+            }
+            finally
+            {
+                if (bExcelKeyCreated)
+                    Registry.ClassesRoot.DeleteSubKeyTree("Excel.Application", false);
+            }
+
+            using (XLWorkbook workbook = new XLWorkbook(Path.Combine(_db.DataFolder, Tapped.Replace("\\", "_") + ".xlsx")))
+            {
+                Assert.Equal(new[] { "Sizes", "Thread Data" }, workbook.Worksheets.Select(s => s.Name));
+                Assert.Equal("Value Interval", workbook.Worksheet("Sizes").Cell("E1").GetString());
+                Assert.Equal(4, workbook.Worksheet("Thread Data").LastRowUsed().RowNumber());
+            }
+        }
+
+        /// <summary>The editable recordset a copy adds its standard through.</summary>
+        [Fact]
+        public void ARowAddedToAnEditableRecordsetGetsItsKeyAndTheRecordsetRewinds()
+        {
+            using (DbRecordset rs = new DbRecordset(AppUtils.Database))
+            using (DbRecordset other = new DbRecordset(AppUtils.Database))
+            {
+                Assert.True(rs.Open("Select * from standards order by [name]", false));
+                Assert.True(other.Open("Select * from TM_CATEGORIES", false));
+                other.Close();
+
+                rs.AddNew();
+                rs.SetFieldValue("Name", "Added Std");
+                Assert.True(rs.Update());
+                Assert.Equal(Count("select [key] from [standards] where [Name]='Added Std'"), rs.GetFieldValueInt("key"));
+                rs.MoveNext();
+                Assert.True(rs.IsEOF());
+
+                rs.MoveFirst();
+                Assert.False(rs.IsEOF());
+                Assert.Equal(Standard, rs.GetFieldValue("Name"));
+            }
         }
 
         [Fact]
