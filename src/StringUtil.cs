@@ -201,6 +201,11 @@ namespace sldtoolboxdata
                   '^', '\u001E');
             }
 
+            // Converting to the database form turns the part-number markers back as well, as the
+            // readable direction converts them.
+            if (!bConvertToReadable)
+                return FormatPartNumSettings(sFormattedSettings, false);
+
             return FormatPartNumSettings(sFormattedSettings, bConvertToReadable);
         }
 
